@@ -1,0 +1,42 @@
+using System;
+using System.Collections.Specialized;
+using System.Xml;
+using System.IO;
+using System.Reflection;
+
+namespace Valdenor.Dados.SQLite.Compact
+{
+	public static class MobileConfiguration
+	{
+		public static NameValueCollection Settings;
+		
+		static MobileConfiguration() 
+		{
+            // CodeBase gives the assembly location; App.config is expected beside it.
+            string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            string caminhoConfig = Path.Combine(path, "App.config");
+			if (!File.Exists(caminhoConfig))
+			{
+                throw new FileNotFoundException(String.Format("Application configuration file '{0}' not found.", caminhoConfig));
+			}
+
+			XmlDocument xmlDoc = new XmlDocument();
+            // No resolver, so external entities or DTDs in the file are not fetched.
+            xmlDoc.XmlResolver = null;
+            xmlDoc.Load(caminhoConfig);
+			XmlNodeList nList = xmlDoc.GetElementsByTagName("appSettings");
+			Settings = new NameValueCollection();
+			foreach (XmlNode o in nList) 
+			{
+				XmlNode node = o;
+				foreach(XmlNode child in node.ChildNodes)
+				{
+					// Every child of appSettings needs key and value attributes; a comment node or
+					// missing attribute throws in the type initializer.
+					Settings.Add(child.Attributes["key"].Value,
+						child.Attributes["value"].Value);
+				}
+			}
+		}
+	}
+}
