@@ -13,7 +13,7 @@ namespace Valdenor.Dados.Compact
         {
             string currentAssemblyDir = Path.GetDirectoryName(
                                             Assembly.GetExecutingAssembly()
-                                                .GetName().CodeBase);
+                                                .Location);
 
             string filePath = Path.Combine(currentAssemblyDir, "App.config");
 

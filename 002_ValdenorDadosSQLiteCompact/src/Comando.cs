@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.SQLite;
 using Valdenor.Uteis.Compact;
+using Validar = Valdenor.Uteis.Compact.Validar;
 
 namespace Valdenor.Dados.SQLite.Compact
 {

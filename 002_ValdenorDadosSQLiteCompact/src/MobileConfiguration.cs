@@ -12,8 +12,8 @@ namespace Valdenor.Dados.SQLite.Compact
 		
 		static MobileConfiguration() 
 		{
-            // CodeBase gives the assembly location; App.config is expected beside it.
-            string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            // Location gives the assembly path; App.config is expected beside it.
+            string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             string caminhoConfig = Path.Combine(path, "App.config");
 			if (!File.Exists(caminhoConfig))
 			{

@@ -13,12 +13,17 @@ namespace EldaRa.Classes
 {
     public class SQLite
     {
+        /// <summary>
+        /// The local database beside the program; '/' separates the file on Windows and Linux.
+        /// </summary>
+        internal const string banco = "Data Source=|DataDirectory|/CWCECOMPEX.db;Version=3;New=True;Compress=True;";
+
         #region
 
         public static void GerarDatabase()
         {
-            String connectionMemory = String.Format("Data Source={0};Version=3;New=True;Compress=True;", Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase), "CWCECOMPEX.db"));
-            String diretorioDB = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase), "CWCECOMPEX.db");
+            String connectionMemory = String.Format("Data Source={0};Version=3;New=True;Compress=True;", Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "CWCECOMPEX.db"));
+            String diretorioDB = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "CWCECOMPEX.db");
 
             if (!File.Exists(diretorioDB))
             {
@@ -41,7 +46,7 @@ namespace EldaRa.Classes
             {
                 try
                 {
-                    using (Manipulador mpr = new Manipulador("Data Source=|DataDirectory|\\CWCECOMPEX.db;Version=3;New=True;Compress=True;"))
+                    using (Manipulador mpr = new Manipulador(banco))
                     {
 
                         DataTable dtTable = mpr.DataTable("SELECT name FROM sqlite_master WHERE type = 'table' AND name = 'CONEXAO'");
@@ -100,7 +105,7 @@ namespace EldaRa.Classes
 
         public static void ObterDadosLogin()
         {
-            using (Manipulador mpr = new Manipulador("Data Source=|DataDirectory|\\CWCECOMPEX.db;Version=3;New=True;Compress=True;"))
+            using (Manipulador mpr = new Manipulador(banco))
             {
                 mpr.Sql.Limpar();
 
@@ -127,7 +132,7 @@ namespace EldaRa.Classes
         {
             Login login = Conectividade.login;
 
-            using (Manipulador mpr = new Manipulador("Data Source=|DataDirectory|\\CWCECOMPEX.db;Version=3;New=True;Compress=True;"))
+            using (Manipulador mpr = new Manipulador(banco))
             {
                 mpr.Sql.Limpar();
                 mpr.Sql.Add("DELETE FROM CONEXAO");
@@ -172,7 +177,7 @@ namespace EldaRa.Classes
 
         internal static int ObterCodRecebMerc()
         {
-            using (Manipulador mpr = new Manipulador("Data Source=|DataDirectory|\\CWCECOMPEX.db;Version=3;New=True;Compress=True;"))
+            using (Manipulador mpr = new Manipulador(banco))
             {
                 mpr.Sql.Limpar();
                 mpr.Executar(" INSERT INTO RECEBEMERC VALUES (NULL, 'COLETA')");
@@ -192,7 +197,7 @@ namespace EldaRa.Classes
 
         internal static void ApagarBaseRecebMercLocal()
         {
-            using (Manipulador mpr = new Manipulador("Data Source=|DataDirectory|\\CWCECOMPEX.db;Version=3;New=True;Compress=True;"))
+            using (Manipulador mpr = new Manipulador(banco))
             {
                 mpr.Executar(" DELETE FROM RECEBEMERC");
                 mpr.Executar(" DELETE FROM RECEBEMERC_CAPA");
@@ -204,7 +209,7 @@ namespace EldaRa.Classes
         {
             try
             {
-                using (Manipulador mpr = new Manipulador("Data Source=|DataDirectory|\\CWCECOMPEX.db;Version=3;New=True;Compress=True;"))
+                using (Manipulador mpr = new Manipulador(banco))
                 {
                     ColetaRecebimentoMercadoria recebMerc = new ColetaRecebimentoMercadoria();
                     ///CAPA
@@ -275,7 +280,7 @@ namespace EldaRa.Classes
 
         internal static void ApagarBaseProdutos()
         {
-            using (Manipulador mpr = new Manipulador("Data Source=|DataDirectory|\\CWCECOMPEX.db;Version=3;New=True;Compress=True;"))
+            using (Manipulador mpr = new Manipulador(banco))
             {
                 mpr.Executar("DELETE FROM PRODUTOS");
             }
@@ -283,7 +288,7 @@ namespace EldaRa.Classes
 
         internal static void GravarCargaProdutos(List<string> response)
         {
-            using (Manipulador mpr = new Manipulador("Data Source=|DataDirectory|\\CWCECOMPEX.db;Version=3;New=True;Compress=True;"))
+            using (Manipulador mpr = new Manipulador(banco))
             {
                 StringBuilder queryInsertBarras = new StringBuilder();
                 response.ForEach(c => queryInsertBarras.AppendLine(GerarQuery(c)));
@@ -298,7 +303,7 @@ namespace EldaRa.Classes
 
         internal static bool ExisteBarra(string barra)
         {
-            using (Manipulador mpr = new Manipulador("Data Source=|DataDirectory|\\CWCECOMPEX.db;Version=3;New=True;Compress=True;"))
+            using (Manipulador mpr = new Manipulador(banco))
             {
                 mpr.Sql.Limpar();
                 mpr.Consultar(" SELECT * FROM PRODUTOS WHERE BARRA = " + Tratar.Sql.Varchar(barra));
@@ -329,7 +334,7 @@ namespace EldaRa.Classes
 
         internal static void GravarDadosConcorrentes(int codConcorrentePrecos, string data)
         {
-            using (Manipulador mpr = new Manipulador("Data Source=|DataDirectory|\\CWCECOMPEX.db;Version=3;New=True;Compress=True;"))
+            using (Manipulador mpr = new Manipulador(banco))
             {
                 if (Consultas.coletaPrecoConcorrentes.precosConcorrentes != null)
                 {
@@ -376,7 +381,7 @@ namespace EldaRa.Classes
         {
             try
             {
-                using (Manipulador mpr = new Manipulador("Data Source=|DataDirectory|\\CWCECOMPEX.db;Version=3;New=True;Compress=True;"))
+                using (Manipulador mpr = new Manipulador(banco))
                 {
 
                     ColetaPrecoConcorrentes precoCapa = new ColetaPrecoConcorrentes();

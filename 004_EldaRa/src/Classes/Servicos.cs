@@ -7,6 +7,7 @@ using EldaRa.Models;
 using RestSharp;
 using RestSharp.Deserializers;
 using RestSharp.Serializers;
+using RestSharp.Serialization.Json;
 
 namespace EldaRa.Classes
 {
@@ -16,18 +17,23 @@ namespace EldaRa.Classes
     /// </summary>
     public class Servicos
     {
+        /// <summary>
+        /// The "Redirecionador" setting of App.config: "DEV" sends every call to the development
+        /// relay, any other value to the production one.
+        /// </summary>
+        private static readonly bool DEV = Valdenor.Dados.SQLite.Compact.MobileConfiguration.Settings["Redirecionador"] == "DEV";
 
         /// <summary>
         /// Target-URL prefix for GET calls; the real query string of the target uses '|' instead of
         /// '&amp;', so the target's own parameters stay inside the single relay "url" value.
         /// </summary>
-        private const string BASE_URL_GET = @"https://www.servidor.example/redirecionadorWSRest/api/v1/getRedirecionar?url=";
+        private static readonly string BASE_URL_GET = DEV ? BASE_URL_GET_DEV : @"https://www.servidor.example/redirecionadorWSRest/api/v1/getRedirecionar?url=";
         private const string BASE_URL_GET_DEV = @"http://localhost:44336/api/v1/getRedirecionar?url=";
         /// <summary>
         /// POST counterpart; the JSON body is sent to the relay and the target URL travels in the
         /// query string.
         /// </summary>
-        private const string BASE_URL_POST = @"https://www.servidor.example/redirecionadorWSRest/api/v1/postRedirecionar?url=";
+        private static readonly string BASE_URL_POST = DEV ? BASE_URL_POST_DEV : @"https://www.servidor.example/redirecionadorWSRest/api/v1/postRedirecionar?url=";
         private const string BASE_URL_POST_DEV = @"http://localhost:44336/api/v1/postRedirecionar?url=";
 
         #region Login

@@ -12,7 +12,7 @@ namespace EldaRa.Forms
         /// |DataDirectory| is expanded by the SQLite provider; the same file holds the catalogue
         /// and the receipt tables.
         /// </summary>
-        private const string conexao = "Data Source=|DataDirectory|\\CWCECOMPEX.db;Version=3;New=True;Compress=True;";
+        private const string conexao = "Data Source=|DataDirectory|/CWCECOMPEX.db;Version=3;New=True;Compress=True;";
 
         private bool CargaProdutos { get; set; }
         private bool EnviarDados { get; set; }

@@ -452,9 +452,9 @@ namespace EldaRa.Forms
                     // least one header row exists, so the string is never empty at this point.
                     NumNF = NumNF.Remove(NumNF.Length - 1, 1);
 
-                    // CodeBase is the assembly's own location, so the Coletas folder sits beside
+                    // Location is the assembly's own path, so the Coletas folder sits beside
                     // the executable rather than in a user or temp folder.
-                    var path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\Coletas";
+                    var path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Coletas";
 
                     //create directory if it doesnt exists
                     if (!Directory.Exists(path))
