@@ -143,11 +143,16 @@ namespace EldaRa.Tests
             }
         }
 
-        /// <summary>Waits for a message containing the text and returns it.</summary>
+        /// <summary>Waits for a message containing the text and takes it from the list.</summary>
         public static string EsperarMensagem(string trecho, int segundos = 20)
         {
             Esperar(() => { lock (Mensagens) return Mensagens.Exists(m => m.Contains(trecho)); }, segundos);
-            lock (Mensagens) return Mensagens.Find(m => m.Contains(trecho));
+            lock (Mensagens)
+            {
+                string msg = Mensagens.Find(m => m.Contains(trecho));
+                Mensagens.Remove(msg);
+                return msg;
+            }
         }
 
         /// <summary>Reads a private control of a screen by its field name.</summary>

@@ -221,6 +221,8 @@ namespace EldaRa.Classes
                         throw new Exception("Não é possível prosseguir com o encerramento.\nNenhuma capa encontrada.");
                     }
 
+                    // One list for the whole receipt, so every invoice is sent.
+                    List<RecebimentoMercadorias> listRecebimentoMercadorias = new List<RecebimentoMercadorias>();
                     foreach (DataRow r in dtCapa.Rows)
                     {
                         RecebimentoMercadorias capa = new RecebimentoMercadorias();
@@ -253,7 +255,6 @@ namespace EldaRa.Classes
 
                         capa.detalhes = itens;
 
-                        List<RecebimentoMercadorias> listRecebimentoMercadorias = new List<RecebimentoMercadorias>();
                         listRecebimentoMercadorias.Add(capa);
 
                         recebMerc.nomeArquivo = "ConferenciaColetorPM260_" + Tratar.String(capa.pedido); 
@@ -292,7 +293,8 @@ namespace EldaRa.Classes
             {
                 StringBuilder queryInsertBarras = new StringBuilder();
                 response.ForEach(c => queryInsertBarras.AppendLine(GerarQuery(c)));
-                string queryFinal = queryInsertBarras.ToString().Substring(0, queryInsertBarras.ToString().Length - 3);
+                // Drops the last line's "," and line end, whose length depends on the system.
+                string queryFinal = queryInsertBarras.ToString().Substring(0, queryInsertBarras.ToString().Length - 1 - Environment.NewLine.Length);
 
                 mpr.Sql.Limpar();
                 mpr.Sql.Add(" INSERT INTO PRODUTOS (BARRA) VALUES ");

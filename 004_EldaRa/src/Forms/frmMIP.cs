@@ -700,7 +700,7 @@ namespace EldaRa.Forms {
                         barra = this.txtBarra.Text,
                         codCCusto = this.cbCCusto.SelectedValue.ToString(),
                         codFormaVenda = Consultas.produto.CodFormaVenda,
-                        codMotivo = Tratar.Int(cbMotivo.SelectedValue),
+                        codMotivo = cbMotivo.SelectedIndex + 1,
                         codProd = Consultas.produto.CodProd,
                         dtScrap = DateTime.Parse(this.txtData.Text, ci),
                         observacao = this.txtObservacao.Text,

@@ -21,6 +21,9 @@ namespace EldaRa.Forms
         private Button btnMIP;
         private Button btnRecebMerc;
         private Button btnRecebMercOffline;
+        private Button btnInventario;
+        private Button btnCotacao;
+        private Button btnPrecoConcorrente;
         private Button btnSair;
 
         protected override void Dispose(bool disposing)
@@ -42,6 +45,9 @@ namespace EldaRa.Forms
             this.btnMIP = new Button();
             this.btnRecebMerc = new Button();
             this.btnRecebMercOffline = new Button();
+            this.btnInventario = new Button();
+            this.btnCotacao = new Button();
+            this.btnPrecoConcorrente = new Button();
             this.btnSair = new Button();
             this.pnlBotoes.SuspendLayout();
             base.SuspendLayout();
@@ -58,6 +64,9 @@ namespace EldaRa.Forms
             this.pnlBotoes.Controls.Add(this.btnMIP);
             this.pnlBotoes.Controls.Add(this.btnRecebMerc);
             this.pnlBotoes.Controls.Add(this.btnRecebMercOffline);
+            this.pnlBotoes.Controls.Add(this.btnInventario);
+            this.pnlBotoes.Controls.Add(this.btnCotacao);
+            this.pnlBotoes.Controls.Add(this.btnPrecoConcorrente);
             this.pnlBotoes.Controls.Add(this.btnSair);
             this.pnlBotoes.Location = new Point(0, 44);
             this.pnlBotoes.Name = "pnlBotoes";
@@ -67,7 +76,10 @@ namespace EldaRa.Forms
             this.MontarBotao(this.btnMIP, "btnMIP", "MIP", 2, this.btnMIP_Click);
             this.MontarBotao(this.btnRecebMerc, "btnRecebMerc", "Recebimento de Mercadorias", 3, this.btnRecebMerc_Click);
             this.MontarBotao(this.btnRecebMercOffline, "btnRecebMercOffline", "Recebimento Offline", 4, this.btnRecebMercOffline_Click);
-            this.MontarBotao(this.btnSair, "btnSair", "Sair", 5, this.btnSair_Click);
+            this.MontarBotao(this.btnInventario, "btnInventario", "Inventário", 5, this.btnInventario_Click);
+            this.MontarBotao(this.btnCotacao, "btnCotacao", "Cotação", 6, this.btnCotacao_Click);
+            this.MontarBotao(this.btnPrecoConcorrente, "btnPrecoConcorrente", "Preço de Concorrentes", 7, this.btnPrecoConcorrente_Click);
+            this.MontarBotao(this.btnSair, "btnSair", "Sair", 8, this.btnSair_Click);
             this.btnSair.BackColor = Color.FromArgb(0x51, 0x51, 0x53);
             base.AutoScaleDimensions = new SizeF(96f, 96f);
             base.AutoScaleMode = AutoScaleMode.Dpi;
@@ -131,6 +143,21 @@ namespace EldaRa.Forms
         private void btnRecebMercOffline_Click(object sender, EventArgs e)
         {
             new frmRecebMercOffline().Show();
+        }
+
+        private void btnInventario_Click(object sender, EventArgs e)
+        {
+            new frmInventario().Show();
+        }
+
+        private void btnCotacao_Click(object sender, EventArgs e)
+        {
+            new frmCotacao().Show();
+        }
+
+        private void btnPrecoConcorrente_Click(object sender, EventArgs e)
+        {
+            new frmPrecoConcorrente().Show();
         }
 
         private void btnSair_Click(object sender, EventArgs e)
