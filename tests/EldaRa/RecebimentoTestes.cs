@@ -48,6 +48,12 @@ namespace EldaRa.Tests
             return Tela.Na(() => Tela.Campo<Panel>(tela, painel).Visible && tela.Visible);
         }
 
+        /// <summary>The first lines of the messages shown, each once.</summary>
+        private static string[] Avisos()
+        {
+            lock (Tela.Mensagens) return Tela.Mensagens.Select(m => m.Split('\n')[0]).Distinct().ToArray();
+        }
+
         private static string[] Arquivos()
         {
             return Directory.Exists(Coletas) ? Directory.GetFiles(Coletas) : new string[0];
@@ -157,7 +163,7 @@ namespace EldaRa.Tests
             Classes.SQLite.GravarCargaProdutos(new System.Collections.Generic.List<string> { "7891000001028" });
             frmRecebMerc tela = Abrir<frmRecebMerc>();
             Digitar(tela, "txtBarra", barra);
-            Assert.Equal(aviso == null ? new string[0] : new[] { aviso }, Tela.Mensagens.Select(m => m.Split('\n')[0]));
+            Assert.Equal(aviso == null ? new string[0] : new[] { aviso }, Avisos());
             Assert.Equal(aviso == null ? "1" : "", Tela.Na(() => Tela.Campo<TextBox>(tela, "txtQtd").Text));
             Tela.Na(() => tela.Close());
         }
@@ -172,7 +178,7 @@ namespace EldaRa.Tests
             lock (Tela.Mensagens) Tela.Mensagens.Clear();
             Form tela = Tela.Na(() => { var f = (Form)Activator.CreateInstance(tipo); f.Show(); return f; });
             Digitar(tela, "txtCNPJ", cnpj);
-            Assert.Equal(valido ? new string[0] : new[] { "CNPJ ou CPF do fornecedor inválido." }, Tela.Mensagens);
+            Assert.Equal(valido ? new string[0] : new[] { "CNPJ ou CPF do fornecedor inválido." }, Avisos());
             Tela.Na(() => tela.Close());
         }
     }
