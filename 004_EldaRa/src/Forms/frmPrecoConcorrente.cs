@@ -29,6 +29,7 @@ namespace EldaRa.Forms
         private Panel pnlColeta;
         private Label label3;
         private TextBox txtBarra;
+        private Label label5;
         private ComboBox cbItem;
         private Label label4;
         private TextBox txtPreco;
@@ -50,6 +51,7 @@ namespace EldaRa.Forms
             this.pnlColeta = new Panel();
             this.label3 = new Label();
             this.txtBarra = new TextBox();
+            this.label5 = new Label();
             this.cbItem = new ComboBox();
             this.label4 = new Label();
             this.txtPreco = new TextBox();
@@ -88,34 +90,37 @@ namespace EldaRa.Forms
             this.cbGrupo.Name = "cbGrupo";
             this.cbGrupo.Size = new Size(192, 22);
             this.cbGrupo.TabIndex = 1;
+            this.cbGrupo.KeyDown += new KeyEventHandler(this.cbGrupo_KeyDown);
             this.MontarBotao(this.btnColetar, "btnColetar", "Coletar grupo", Color.FromArgb(37, 65, 133), 46, this.btnColetar_Click);
             this.pnlColeta.Controls.Add(this.label3);
             this.pnlColeta.Controls.Add(this.txtBarra);
+            this.pnlColeta.Controls.Add(this.label5);
             this.pnlColeta.Controls.Add(this.cbItem);
             this.pnlColeta.Controls.Add(this.label4);
             this.pnlColeta.Controls.Add(this.txtPreco);
             this.pnlColeta.Controls.Add(this.btnEnviar);
             this.pnlColeta.Dock = DockStyle.Top;
             this.pnlColeta.Name = "pnlColeta";
-            this.pnlColeta.Size = new Size(240, 150);
+            this.pnlColeta.Size = new Size(240, 162);
             this.MontarRotulo(this.label3, "label3", "Código de barras:", 3);
             this.txtBarra.Location = new Point(17, 18);
             this.txtBarra.Name = "txtBarra";
             this.txtBarra.Size = new Size(192, 21);
             this.txtBarra.TabIndex = 2;
             this.txtBarra.KeyDown += new KeyEventHandler(this.txtBarra_KeyDown);
+            this.MontarRotulo(this.label5, "label5", "Concorrente:", 44);
             this.cbItem.DropDownStyle = ComboBoxStyle.DropDownList;
-            this.cbItem.Location = new Point(17, 45);
+            this.cbItem.Location = new Point(17, 58);
             this.cbItem.Name = "cbItem";
             this.cbItem.Size = new Size(192, 22);
             this.cbItem.TabStop = false;
-            this.MontarRotulo(this.label4, "label4", "Novo preço:", 73);
-            this.txtPreco.Location = new Point(17, 88);
+            this.MontarRotulo(this.label4, "label4", "Novo preço:", 86);
+            this.txtPreco.Location = new Point(17, 101);
             this.txtPreco.Name = "txtPreco";
             this.txtPreco.Size = new Size(192, 21);
             this.txtPreco.TabIndex = 3;
             this.txtPreco.KeyDown += new KeyEventHandler(this.txtPreco_KeyDown);
-            this.MontarBotao(this.btnEnviar, "btnEnviar", "Enviar preços", Color.FromArgb(167, 28, 33), 117, this.btnEnviar_Click);
+            this.MontarBotao(this.btnEnviar, "btnEnviar", "Enviar preços", Color.FromArgb(167, 28, 33), 130, this.btnEnviar_Click);
             this.AutoScaleDimensions = new SizeF(96F, 96F);
             this.AutoScaleMode = AutoScaleMode.Dpi;
             this.ClientSize = new Size(240, 380);
@@ -283,6 +288,11 @@ namespace EldaRa.Forms
                     this.pnlGrupo.Visible = false;
                 }));
             }).Start();
+        }
+
+        private void cbGrupo_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.KeyCode == Keys.Enter) btnColetar_Click(null, null);
         }
 
         private void txtData_KeyDown(object sender, KeyEventArgs e)
