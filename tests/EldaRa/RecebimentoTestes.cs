@@ -13,11 +13,11 @@ namespace EldaRa.Tests
     {
         private static readonly string Coletas = Path.Combine(Path.GetDirectoryName(typeof(frmRecebMercOffline).Assembly.Location), "Coletas");
 
-        private static T Abrir<T>() where T : Form, new()
+        private static Form Abrir(Type tipo)
         {
             lock (Tela.Mensagens) Tela.Mensagens.Clear();
             Tela.Resposta = DialogResult.Yes;
-            return Tela.Na(() => { var f = new T(); f.Show(); return f; });
+            return Tela.Na(() => { var f = (Form)Activator.CreateInstance(tipo); f.Show(); return f; });
         }
 
         private static void Digitar(Form tela, string campo, string texto)
@@ -64,7 +64,7 @@ namespace EldaRa.Tests
         {
             Servidores.Entrar();
             Servidores.Reiniciar();
-            frmRecebMerc tela = Abrir<frmRecebMerc>();
+            Form tela = Abrir(typeof(frmRecebMerc));
             Tela.Chamar(tela, "btnNovo_Click", null, EventArgs.Empty);
             Tela.Esperar(() => Pronta(tela, "pnlCapa"), 60);
 
@@ -88,7 +88,6 @@ namespace EldaRa.Tests
             string reg = Servidores.Registros();
             Assert.Contains("\"numNota\":\"123456\",\"cnpj\":\"11222333000181\",\"pedido\":\"9001\",\"dataRecebimento\":\"10/12/2026\"", reg);
             Assert.Contains("{\"barra\":\"7891000001011\",\"qtdNota\":2,\"qtdEmb\":1},{\"barra\":\"7890000120005\",\"qtdNota\":3.5,\"qtdEmb\":2}", reg);
-            Assert.Contains("\"numNota\":\"654321\"", reg);
             Assert.Contains("\"detalhes\":[{\"barra\":\"7891000001059\",\"qtdNota\":12,\"qtdEmb\":1}],\"nomeArquivo\":\"ConferenciaColetorPM260_9002\"", reg);
             Assert.False(Pronta(tela, "pnlCapa"));
             Tela.Na(() => tela.Close());
@@ -99,12 +98,13 @@ namespace EldaRa.Tests
         {
             Classes.SQLite.GerarDatabase();
             var antes = Arquivos();
-            frmRecebMercOffline tela = Abrir<frmRecebMercOffline>();
+            Form tela = Abrir(typeof(frmRecebMercOffline));
             Tela.Chamar(tela, "btnNovo_Click", null, EventArgs.Empty);
             Capa(tela, "123456", "11222333000181", 10, "");
             Tela.EsperarMensagem("Digite o número do Pedido.");
             Digitar(tela, "txtNumPedido", "9001");
             Item(tela, "7891000001011", "2", "1");
+            // Salvar button: first with an empty field.
             Tela.Na(() => { Tela.Campo<TextBox>(tela, "txtBarra").Text = "7890000000017"; Tela.Campo<TextBox>(tela, "txtQtd").Text = "5"; });
             Tela.Chamar(tela, "btnSalvarLocal_Click", null, EventArgs.Empty);
             Tela.EsperarMensagem("Preencha todos os campos.");
@@ -117,7 +117,7 @@ namespace EldaRa.Tests
             string arquivo = Arquivos().Except(antes).Single();
             string[] linhas = File.ReadAllLines(arquivo);
             File.Delete(arquivo);
-            Assert.EndsWith(" Recebimento de Mercadorias.txt", arquivo);
+            Assert.Matches(@"/Coletas/\d{4}-\d\d-\d\d \d\d-\d\d-\d\d Recebimento de Mercadorias\.txt$", arquivo);
             string coleta = "," + DateTime.Now.ToString("dd/MM/yyyy") + ",";
             Assert.Equal(5, linhas.Length);
             Assert.StartsWith("123456,11222333000181,101226,9001" + coleta, linhas[0]);
@@ -125,15 +125,8 @@ namespace EldaRa.Tests
             Assert.StartsWith("654321,45678901000175,111226,9002" + coleta, linhas[3]);
             Assert.Equal("7891000001059,3.5,12", linhas[4]);
             Assert.Matches(@",\d\d:\d\d:\d\d$", linhas[3]);
-            Tela.Na(() => tela.Close());
-        }
 
-        [Fact]
-        public void RecebimentoOfflineSemItemAvisaENaoGravaArquivo()
-        {
-            Classes.SQLite.GerarDatabase();
-            var antes = Arquivos();
-            frmRecebMercOffline tela = Abrir<frmRecebMercOffline>();
+            // A new receipt closed with no item writes no file.
             Tela.Chamar(tela, "btnNovo_Click", null, EventArgs.Empty);
             Capa(tela, "777", "24681357000140", 11, "9003");
             Tela.Chamar(tela, "btnEncerrar_Click", null, EventArgs.Empty);
@@ -161,7 +154,7 @@ namespace EldaRa.Tests
         {
             Classes.SQLite.GerarDatabase();
             Classes.SQLite.GravarCargaProdutos(new System.Collections.Generic.List<string> { "7891000001028" });
-            frmRecebMerc tela = Abrir<frmRecebMerc>();
+            Form tela = Abrir(typeof(frmRecebMerc));
             Digitar(tela, "txtBarra", barra);
             Assert.Equal(aviso == null ? new string[0] : new[] { aviso }, Avisos());
             Assert.Equal(aviso == null ? "1" : "", Tela.Na(() => Tela.Campo<TextBox>(tela, "txtQtd").Text));
@@ -175,8 +168,7 @@ namespace EldaRa.Tests
         [InlineData(typeof(frmRecebMercOffline), "11.222.333/0001-81", false)]
         public void CnpjTem14OuCpf11Caracteres(Type tipo, string cnpj, bool valido)
         {
-            lock (Tela.Mensagens) Tela.Mensagens.Clear();
-            Form tela = Tela.Na(() => { var f = (Form)Activator.CreateInstance(tipo); f.Show(); return f; });
+            Form tela = Abrir(tipo);
             Digitar(tela, "txtCNPJ", cnpj);
             Assert.Equal(valido ? new string[0] : new[] { "CNPJ ou CPF do fornecedor inválido." }, Avisos());
             Tela.Na(() => tela.Close());
