@@ -112,12 +112,16 @@ namespace Valdenor.Dados.Compact
             LiberarDataReader(); 
             tranSql.Commit();
             tranSql.Dispose(); 
+            tranSql = null;
+            Desconectar();
         }
         public void AbortarTransacao()
         {
             LiberarDataReader();  
             tranSql.Rollback();
             tranSql.Dispose(); 
+            tranSql = null;
+            Desconectar();
         }
 
         private void Conectar()

@@ -73,9 +73,7 @@ namespace Valdenor.Dados.SQLite.Compact
 		/// </summary>
 		public void AddNumeric(String parametro, Object valor)
 		{
-			// Numeric parameters are always sent as Int32; decimal values keep their object but
-			// the declared DbType is Int32.
-			this.AddValorParam(parametro, DbType.Int32, valor);
+			this.AddValorParam(parametro, DbType.Decimal, valor);
 		}
 		/// <summary>
 		/// Paramêtro do tipo numeric
@@ -86,7 +84,7 @@ namespace Valdenor.Dados.SQLite.Compact
 		public void AddNumeric(String parametro, Object valor, Boolean aceitarZero)
 		{
 			// With aceitarZero false, a value of 0 is stored as NULL.
-			this.AddValorParam(parametro, DbType.Int32, valor, aceitarZero);
+			this.AddValorParam(parametro, DbType.Decimal, valor, aceitarZero);
 		}
 		/// <summary>
 		/// Paramêtro do tipo booleano

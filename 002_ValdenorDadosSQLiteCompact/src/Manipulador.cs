@@ -85,9 +85,10 @@ namespace Valdenor.Dados.SQLite.Compact
         {
             this.LiberarDataReader();
             this.tranSql.Commit();
-            // tranSql is disposed but not set to null, so later calls still see a transaction and
-            // keep the connection open.
+            // Ends the transaction and closes its connection, so the Manipulador can be used again.
             this.tranSql.Dispose();
+            this.tranSql = null;
+            this.Desconectar();
         }
 		/// <summary>
 		/// Aborta a transação
@@ -97,6 +98,8 @@ namespace Valdenor.Dados.SQLite.Compact
             this.LiberarDataReader();
             this.tranSql.Rollback();
             this.tranSql.Dispose();
+            this.tranSql = null;
+            this.Desconectar();
         }
 		/// <summary>
 		/// Conecta no banco SQLite

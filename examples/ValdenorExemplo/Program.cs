@@ -33,7 +33,7 @@ namespace ValdenorExemplo
             // Manipulador() takes the connection string from App.config (MobileConfiguration).
             using (SqlManipulador mpr = new SqlManipulador())
             {
-                Console.WriteLine("Conexão válida: " + mpr.ConexaoValida + " " + mpr.ErroConexao);
+                Console.WriteLine("ConexaoValida: " + mpr.ConexaoValida);
                 mpr.Executar("DROP TABLE IF EXISTS PRODUTO");
                 // The stand-in runs each statement on SQLite: INTEGER PRIMARY KEY numbers the rows
                 // as an IDENTITY column would.

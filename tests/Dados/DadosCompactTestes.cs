@@ -94,7 +94,7 @@ namespace EldaRa.Tests
         }
 
         [Fact]
-        public void TransacaoAbortadaNaoDeixaLinha()
+        public void TransacaoAbortadaNaoDeixaLinhaEOManipuladorSegueUtil()
         {
             Preparar();
             using (var mpr = new Manipulador(Conexao))
@@ -105,9 +105,13 @@ namespace EldaRa.Tests
                 mpr.Executar();
                 Assert.Equal(1, Tratar.Int(mpr.ConsultarColuna("SELECT COUNT(*) FROM COMPACT_TESTE")));
                 mpr.AbortarTransacao();
+                // The same Manipulador takes the next transaction.
+                mpr.AbrirTransacao();
+                mpr.Executar("INSERT INTO COMPACT_TESTE (NOME) VALUES ('efetivado')");
+                mpr.EfetivarTransacao();
             }
             using (var mpr = new Manipulador(Conexao))
-                Assert.Equal(0, Tratar.Int(mpr.ConsultarColuna("SELECT COUNT(*) FROM COMPACT_TESTE")));
+                Assert.Equal("efetivado", mpr.ConsultarColuna("SELECT NOME FROM COMPACT_TESTE"));
         }
 
         [Theory]

@@ -33,7 +33,7 @@ namespace EldaRa.Tests
             mpr.Sql.Add("INSERT INTO ITEM (NOME, QTD, PRECO, DATA) VALUES (@NOME, @QTD, @PRECO, @DATA)");
             mpr.Sql.AddVarchar("@NOME", nome);
             mpr.Sql.AddNumeric("@QTD", qtd, aceitarZero);
-            mpr.Sql.AddParam("@PRECO", DbType.Decimal, 9.99m);
+            mpr.Sql.AddNumeric("@PRECO", 9.99m);
             mpr.Sql.AddDateTime("@DATA", data);
             mpr.Executar();
             return mpr.IndiceAutomatico;
@@ -77,21 +77,15 @@ namespace EldaRa.Tests
         }
 
         [Fact]
-        public void TransacaoAbortadaNaoDeixaLinha()
+        public void TransacaoAbortadaNaoDeixaLinhaEOManipuladorSegueUtil()
         {
             mpr.AbrirTransacao();
             Inserir("abortado", 1, DateTime.Now);
             mpr.AbortarTransacao();
-            using (var outro = new Manipulador("Data Source=" + arquivo))
-            {
-                outro.AbrirTransacao();
-                outro.Executar("INSERT INTO ITEM (NOME) VALUES ('efetivado')");
-                outro.EfetivarTransacao();
-            }
-            using (var leitura = new Manipulador("Data Source=" + arquivo))
-            {
-                Assert.Equal("efetivado", leitura.ConsultarColuna("SELECT group_concat(NOME) FROM ITEM"));
-            }
+            mpr.AbrirTransacao();
+            mpr.Executar("INSERT INTO ITEM (NOME) VALUES ('efetivado')");
+            mpr.EfetivarTransacao();
+            Assert.Equal("efetivado", mpr.ConsultarColuna("SELECT group_concat(NOME) FROM ITEM"));
         }
 
         [Fact]

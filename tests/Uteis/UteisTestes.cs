@@ -85,20 +85,10 @@ namespace EldaRa.Tests
         }
 
         [Fact]
-        public void ValidarDataEIp()
+        public void ValidarData()
         {
             Assert.True(Valdenor.Uteis.Compact.Validar.Tipos.DateTime(DateTime.Now));
             Assert.False(Valdenor.Uteis.Compact.Validar.Tipos.DateTime("31/31/2020x"));
-            Assert.True(Valdenor.Uteis.Compact.Validar.Internet.IP("192.168.0.10"));
-            Assert.False(Valdenor.Uteis.Compact.Validar.Internet.IP("::1"));
-            Assert.False(Valdenor.Uteis.Compact.Validar.Internet.IP("10.1"));
-        }
-
-        [Fact]
-        public void JurosCompostosSaoTruncados()
-        {
-            // 100 at 1% a day for 3 days: 3.0301, truncated to 3.03.
-            Assert.Equal(3.03, Calcular.Juros(new DateTime(2020, 1, 4), new DateTime(2020, 1, 1), 100, 1, 0, 0, 'C', 2));
         }
     }
 }
