@@ -91,9 +91,6 @@ namespace EldaRa.Tests
             {
                 marcador = new Form();
                 var h = marcador.Handle;
-                var t = new System.Windows.Forms.Timer { Interval = 50 };
-                t.Tick += delegate { Responder(); };
-                t.Start();
                 pronto.Set();
                 Application.Run();
             });
@@ -103,17 +100,24 @@ namespace EldaRa.Tests
             new Thread(() => { while (true) { Thread.Sleep(50); try { marcador.BeginInvoke(new Action(Responder)); } catch { } } }) { IsBackground = true }.Start();
         }
 
+        private static readonly HashSet<Form> respondidos = new HashSet<Form>();
+
+        /// <summary>
+        /// Answers each MessageBox once; an error dialog of an unhandled exception is kept as a
+        /// message too and dismissed, so a test fails on it instead of waiting.
+        /// </summary>
         private static void Responder()
         {
             foreach (Form f in new List<Form>(OpenForms()))
             {
-                if (f.GetType().Name != "MessageBoxForm" || !f.Visible) continue;
+                bool erro = f is ThreadExceptionDialog;
+                if ((f.GetType().Name != "MessageBoxForm" && !erro) || !f.Visible || !respondidos.Add(f)) continue;
                 var texto = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-                string msg = texto == null ? f.Text : (string)texto.GetValue(f);
+                string msg = texto == null ? "Erro: " + f.Text : (string)texto.GetValue(f);
                 lock (Mensagens) Mensagens.Add(msg);
                 var botoes = f.GetType().GetField("msgbox_buttons", BindingFlags.NonPublic | BindingFlags.Instance);
                 bool pergunta = botoes != null && botoes.GetValue(f).Equals(MessageBoxButtons.YesNo);
-                f.BeginInvoke(new Action(() => f.DialogResult = pergunta ? Resposta : DialogResult.OK));
+                f.BeginInvoke(new Action(() => f.DialogResult = erro ? DialogResult.Ignore : pergunta ? Resposta : DialogResult.OK));
             }
         }
 
