@@ -61,7 +61,7 @@ namespace EldaRa.Forms
             this.pnlNova.Dock = DockStyle.Top;
             this.pnlNova.Name = "pnlNova";
             this.pnlNova.Size = new Size(240, 38);
-            this.MontarBotao(this.btnNovaCotacao, "btnNovaCotacao", "Nova cotação", Color.FromArgb(37, 65, 133), 8, this.btnNovaCotacao_Click);
+            TelaColeta.Botao(this.btnNovaCotacao, "btnNovaCotacao", "Nova cotação", Color.FromArgb(37, 65, 133), 8, this.btnNovaCotacao_Click);
             this.btnNovaCotacao.TabStop = true;
             this.btnNovaCotacao.TabIndex = 0;
             this.pnlCotacao.Controls.Add(this.label1);
@@ -73,15 +73,15 @@ namespace EldaRa.Forms
             this.pnlCotacao.Dock = DockStyle.Top;
             this.pnlCotacao.Name = "pnlCotacao";
             this.pnlCotacao.Size = new Size(240, 96);
-            this.MontarRotulo(this.label1, "label1", "Cotação:", 3);
+            TelaColeta.Rotulo(this.label1, "label1", "Cotação:", 3);
             this.lblNumero.Location = new Point(17, 15);
             this.lblNumero.Name = "lblNumero";
             this.lblNumero.Size = new Size(192, 16);
-            this.MontarRotulo(this.label2, "label2", "Data:", 33);
+            TelaColeta.Rotulo(this.label2, "label2", "Data:", 33);
             this.lblData.Location = new Point(17, 45);
             this.lblData.Name = "lblData";
             this.lblData.Size = new Size(192, 16);
-            this.MontarRotulo(this.label3, "label3", "Código de barras:", 63);
+            TelaColeta.Rotulo(this.label3, "label3", "Código de barras:", 63);
             this.lblBarra.Location = new Point(17, 75);
             this.lblBarra.Name = "lblBarra";
             this.lblBarra.Size = new Size(192, 16);
@@ -93,24 +93,24 @@ namespace EldaRa.Forms
             this.pnlDados.Dock = DockStyle.Top;
             this.pnlDados.Name = "pnlDados";
             this.pnlDados.Size = new Size(240, 116);
-            this.MontarRotulo(this.label4, "label4", "Quantidade:", 1);
+            TelaColeta.Rotulo(this.label4, "label4", "Quantidade:", 1);
             this.txtQtd.Location = new Point(17, 16);
             this.txtQtd.Name = "txtQtd";
             this.txtQtd.Size = new Size(192, 21);
             this.txtQtd.TabIndex = 1;
             this.txtQtd.KeyDown += new KeyEventHandler(this.txtQtd_KeyDown);
-            this.MontarRotulo(this.label5, "label5", "Quantidade por embalagem:", 42);
+            TelaColeta.Rotulo(this.label5, "label5", "Quantidade por embalagem:", 42);
             this.txtQtdEmb.Location = new Point(17, 57);
             this.txtQtdEmb.Name = "txtQtdEmb";
             this.txtQtdEmb.Size = new Size(192, 21);
             this.txtQtdEmb.TabIndex = 2;
             this.txtQtdEmb.KeyDown += new KeyEventHandler(this.txtQtdEmb_KeyDown);
-            this.MontarBotao(this.btnEnviar, "btnEnviar", "Enviar cotação", Color.FromArgb(167, 28, 33), 85, this.btnEnviar_Click);
+            TelaColeta.Botao(this.btnEnviar, "btnEnviar", "Enviar cotação", Color.FromArgb(167, 28, 33), 85, this.btnEnviar_Click);
             this.pnlFechar.Controls.Add(this.btnFechar);
             this.pnlFechar.Dock = DockStyle.Top;
             this.pnlFechar.Name = "pnlFechar";
             this.pnlFechar.Size = new Size(240, 38);
-            this.MontarBotao(this.btnFechar, "btnFechar", "Fechar", Color.FromArgb(81, 81, 83), 3, this.btnFechar_Click);
+            TelaColeta.Botao(this.btnFechar, "btnFechar", "Fechar", Color.FromArgb(81, 81, 83), 3, this.btnFechar_Click);
             this.AutoScaleDimensions = new SizeF(96F, 96F);
             this.AutoScaleMode = AutoScaleMode.Dpi;
             this.ClientSize = new Size(240, 320);
@@ -131,27 +131,6 @@ namespace EldaRa.Forms
             this.pnlDados.ResumeLayout(false);
             this.pnlFechar.ResumeLayout(false);
             this.ResumeLayout(false);
-        }
-
-        private void MontarRotulo(Label rotulo, string nome, string texto, int y)
-        {
-            rotulo.Font = new Font("Tahoma", 7F, FontStyle.Bold);
-            rotulo.Location = new Point(17, y);
-            rotulo.Name = nome;
-            rotulo.Size = new Size(192, 12);
-            rotulo.Text = texto;
-        }
-
-        private void MontarBotao(Button botao, string nome, string texto, Color cor, int y, EventHandler clique)
-        {
-            botao.BackColor = cor;
-            botao.ForeColor = Color.White;
-            botao.Location = new Point(17, y);
-            botao.Name = nome;
-            botao.Size = new Size(192, 26);
-            botao.TabStop = false;
-            botao.Text = texto;
-            botao.Click += clique;
         }
 
         public frmCotacao()
@@ -203,24 +182,11 @@ namespace EldaRa.Forms
             this.txtQtd.Focus();
         }
 
-        /// <summary>
-        /// Reads an en-US number (dot for decimals), as the receipt screen does; on failure the
-        /// field is selected again.
-        /// </summary>
-        private bool LerNumero(TextBox txt, string erro, out double valor)
-        {
-            if (double.TryParse(txt.Text, NumberStyles.Float, new CultureInfo("en-US"), out valor)) return true;
-            MessageBox.Show(erro, " ERRO !", MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
-            txt.Focus();
-            txt.SelectAll();
-            return false;
-        }
-
         private void btnEnviar_Click(object sender, EventArgs e)
         {
             double qtd, qtdEmb;
-            if (!LerNumero(this.txtQtd, "Valor de Quantidade Inválido.", out qtd)
-                || !LerNumero(this.txtQtdEmb, "Quantidade de embalagens inválido.", out qtdEmb)) return;
+            if (!TelaColeta.LerNumero(this.txtQtd, "Valor de Quantidade Inválido.", out qtd)
+                || !TelaColeta.LerNumero(this.txtQtdEmb, "Quantidade de embalagens inválido.", out qtdEmb)) return;
             Consultas.cotacao.qtd = qtd;
             Consultas.cotacao.qtdEmb = qtdEmb;
             Consultas.cotacao.qtdTot = qtd * qtdEmb;
@@ -242,7 +208,7 @@ namespace EldaRa.Forms
         private void txtQtd_KeyDown(object sender, KeyEventArgs e)
         {
             double qtd;
-            if (e.KeyCode == Keys.Enter && LerNumero(this.txtQtd, "Valor de Quantidade Inválido.", out qtd))
+            if (e.KeyCode == Keys.Enter && TelaColeta.LerNumero(this.txtQtd, "Valor de Quantidade Inválido.", out qtd))
             {
                 this.txtQtdEmb.Focus();
                 this.txtQtdEmb.SelectAll();

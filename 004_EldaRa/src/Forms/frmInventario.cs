@@ -3,7 +3,6 @@ using EldaRa.Models;
 using Valdenor.Uteis.Compact;
 using System;
 using System.Drawing;
-using System.Globalization;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -64,14 +63,14 @@ namespace EldaRa.Forms
             this.pnlBarra.Dock = DockStyle.Top;
             this.pnlBarra.Name = "pnlBarra";
             this.pnlBarra.Size = new Size(240, 78);
-            this.MontarRotulo(this.label1, "label1", "Código de barras:", 5);
+            TelaColeta.Rotulo(this.label1, "label1", "Código de barras:", 5);
             this.txtBarra.Location = new Point(17, 20);
             this.txtBarra.Name = "txtBarra";
             this.txtBarra.Size = new Size(192, 21);
             this.txtBarra.TabIndex = 0;
             this.txtBarra.KeyDown += new KeyEventHandler(this.txtBarra_KeyDown);
             this.txtBarra.KeyPress += new KeyPressEventHandler(this.txtBarra_KeyPress);
-            this.MontarBotao(this.btnConsultar, "btnConsultar", "Consultar", Color.FromArgb(37, 65, 133), 47, this.btnConsultar_Click);
+            TelaColeta.Botao(this.btnConsultar, "btnConsultar", "Consultar", Color.FromArgb(37, 65, 133), 47, this.btnConsultar_Click);
             this.pnlConsulta.Controls.Add(this.label2);
             this.pnlConsulta.Controls.Add(this.lblDescricao);
             this.pnlConsulta.Controls.Add(this.label3);
@@ -81,15 +80,15 @@ namespace EldaRa.Forms
             this.pnlConsulta.Dock = DockStyle.Top;
             this.pnlConsulta.Name = "pnlConsulta";
             this.pnlConsulta.Size = new Size(240, 113);
-            this.MontarRotulo(this.label2, "label2", "Descrição:", 3);
+            TelaColeta.Rotulo(this.label2, "label2", "Descrição:", 3);
             this.lblDescricao.Location = new Point(17, 15);
             this.lblDescricao.Name = "lblDescricao";
             this.lblDescricao.Size = new Size(192, 30);
-            this.MontarRotulo(this.label3, "label3", "Unidade:", 45);
+            TelaColeta.Rotulo(this.label3, "label3", "Unidade:", 45);
             this.lblUnidade.Location = new Point(17, 57);
             this.lblUnidade.Name = "lblUnidade";
             this.lblUnidade.Size = new Size(192, 20);
-            this.MontarRotulo(this.label4, "label4", "Estoque total:", 77);
+            TelaColeta.Rotulo(this.label4, "label4", "Estoque total:", 77);
             this.lblEstoque.Location = new Point(17, 89);
             this.lblEstoque.Name = "lblEstoque";
             this.lblEstoque.Size = new Size(192, 20);
@@ -99,18 +98,18 @@ namespace EldaRa.Forms
             this.pnlDados.Dock = DockStyle.Top;
             this.pnlDados.Name = "pnlDados";
             this.pnlDados.Size = new Size(240, 78);
-            this.MontarRotulo(this.label5, "label5", "Quantidade contada:", 1);
+            TelaColeta.Rotulo(this.label5, "label5", "Quantidade contada:", 1);
             this.txtQtd.Location = new Point(17, 16);
             this.txtQtd.Name = "txtQtd";
             this.txtQtd.Size = new Size(192, 21);
             this.txtQtd.TabIndex = 1;
             this.txtQtd.KeyDown += new KeyEventHandler(this.txtQtd_KeyDown);
-            this.MontarBotao(this.btnEnviar, "btnEnviar", "Enviar contagem", Color.FromArgb(167, 28, 33), 45, this.btnEnviar_Click);
+            TelaColeta.Botao(this.btnEnviar, "btnEnviar", "Enviar contagem", Color.FromArgb(167, 28, 33), 45, this.btnEnviar_Click);
             this.pnlFechar.Controls.Add(this.btnFechar);
             this.pnlFechar.Dock = DockStyle.Top;
             this.pnlFechar.Name = "pnlFechar";
             this.pnlFechar.Size = new Size(240, 38);
-            this.MontarBotao(this.btnFechar, "btnFechar", "Fechar", Color.FromArgb(81, 81, 83), 3, this.btnFechar_Click);
+            TelaColeta.Botao(this.btnFechar, "btnFechar", "Fechar", Color.FromArgb(81, 81, 83), 3, this.btnFechar_Click);
             this.AutoScaleDimensions = new SizeF(96F, 96F);
             this.AutoScaleMode = AutoScaleMode.Dpi;
             this.ClientSize = new Size(240, 320);
@@ -131,27 +130,6 @@ namespace EldaRa.Forms
             this.pnlDados.ResumeLayout(false);
             this.pnlFechar.ResumeLayout(false);
             this.ResumeLayout(false);
-        }
-
-        private void MontarRotulo(Label rotulo, string nome, string texto, int y)
-        {
-            rotulo.Font = new Font("Tahoma", 7F, FontStyle.Bold);
-            rotulo.Location = new Point(17, y);
-            rotulo.Name = nome;
-            rotulo.Size = new Size(192, 12);
-            rotulo.Text = texto;
-        }
-
-        private void MontarBotao(Button botao, string nome, string texto, Color cor, int y, EventHandler clique)
-        {
-            botao.BackColor = cor;
-            botao.ForeColor = Color.White;
-            botao.Location = new Point(17, y);
-            botao.Name = nome;
-            botao.Size = new Size(192, 26);
-            botao.TabStop = false;
-            botao.Text = texto;
-            botao.Click += clique;
         }
 
         public frmInventario()
@@ -220,13 +198,7 @@ namespace EldaRa.Forms
         private void btnEnviar_Click(object sender, EventArgs e)
         {
             double qtd;
-            if (!double.TryParse(this.txtQtd.Text, NumberStyles.Float, new CultureInfo("en-US"), out qtd))
-            {
-                MessageBox.Show("Valor de Quantidade Inválido.", " ERRO !", MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
-                this.txtQtd.Focus();
-                this.txtQtd.SelectAll();
-                return;
-            }
+            if (!TelaColeta.LerNumero(this.txtQtd, "Valor de Quantidade Inválido.", out qtd)) return;
             Consultas.inventario = new BalancoInventario() { codProd = Consultas.produto.CodProd, barra = Consultas.produto.Barra, quantidade = qtd };
             frmAguarde frm = new frmAguarde();
             this.Hide();

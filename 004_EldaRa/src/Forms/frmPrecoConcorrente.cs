@@ -68,7 +68,7 @@ namespace EldaRa.Forms
             this.pnlData.Dock = DockStyle.Top;
             this.pnlData.Name = "pnlData";
             this.pnlData.Size = new Size(240, 108);
-            this.MontarRotulo(this.label1, "label1", "Data da pesquisa:", 5);
+            TelaColeta.Rotulo(this.label1, "label1", "Data da pesquisa:", 5);
             this.txtData.CustomFormat = "dd/MM/yyyy";
             this.txtData.Format = DateTimePickerFormat.Custom;
             this.txtData.Location = new Point(17, 20);
@@ -76,22 +76,22 @@ namespace EldaRa.Forms
             this.txtData.Size = new Size(192, 22);
             this.txtData.TabIndex = 0;
             this.txtData.KeyDown += new KeyEventHandler(this.txtData_KeyDown);
-            this.MontarBotao(this.btnBuscar, "btnBuscar", "Buscar grupos", Color.FromArgb(37, 65, 133), 47, this.btnBuscar_Click);
-            this.MontarBotao(this.btnFechar, "btnFechar", "Fechar", Color.FromArgb(81, 81, 83), 78, this.btnFechar_Click);
+            TelaColeta.Botao(this.btnBuscar, "btnBuscar", "Buscar grupos", Color.FromArgb(37, 65, 133), 47, this.btnBuscar_Click);
+            TelaColeta.Botao(this.btnFechar, "btnFechar", "Fechar", Color.FromArgb(81, 81, 83), 78, this.btnFechar_Click);
             this.pnlGrupo.Controls.Add(this.label2);
             this.pnlGrupo.Controls.Add(this.cbGrupo);
             this.pnlGrupo.Controls.Add(this.btnColetar);
             this.pnlGrupo.Dock = DockStyle.Top;
             this.pnlGrupo.Name = "pnlGrupo";
             this.pnlGrupo.Size = new Size(240, 78);
-            this.MontarRotulo(this.label2, "label2", "Grupo:", 3);
+            TelaColeta.Rotulo(this.label2, "label2", "Grupo:", 3);
             this.cbGrupo.DropDownStyle = ComboBoxStyle.DropDownList;
             this.cbGrupo.Location = new Point(17, 18);
             this.cbGrupo.Name = "cbGrupo";
             this.cbGrupo.Size = new Size(192, 22);
             this.cbGrupo.TabIndex = 1;
             this.cbGrupo.KeyDown += new KeyEventHandler(this.cbGrupo_KeyDown);
-            this.MontarBotao(this.btnColetar, "btnColetar", "Coletar grupo", Color.FromArgb(37, 65, 133), 46, this.btnColetar_Click);
+            TelaColeta.Botao(this.btnColetar, "btnColetar", "Coletar grupo", Color.FromArgb(37, 65, 133), 46, this.btnColetar_Click);
             this.pnlColeta.Controls.Add(this.label3);
             this.pnlColeta.Controls.Add(this.txtBarra);
             this.pnlColeta.Controls.Add(this.label5);
@@ -102,25 +102,25 @@ namespace EldaRa.Forms
             this.pnlColeta.Dock = DockStyle.Top;
             this.pnlColeta.Name = "pnlColeta";
             this.pnlColeta.Size = new Size(240, 162);
-            this.MontarRotulo(this.label3, "label3", "Código de barras:", 3);
+            TelaColeta.Rotulo(this.label3, "label3", "Código de barras:", 3);
             this.txtBarra.Location = new Point(17, 18);
             this.txtBarra.Name = "txtBarra";
             this.txtBarra.Size = new Size(192, 21);
             this.txtBarra.TabIndex = 2;
             this.txtBarra.KeyDown += new KeyEventHandler(this.txtBarra_KeyDown);
-            this.MontarRotulo(this.label5, "label5", "Concorrente:", 44);
+            TelaColeta.Rotulo(this.label5, "label5", "Concorrente:", 44);
             this.cbItem.DropDownStyle = ComboBoxStyle.DropDownList;
             this.cbItem.Location = new Point(17, 58);
             this.cbItem.Name = "cbItem";
             this.cbItem.Size = new Size(192, 22);
             this.cbItem.TabStop = false;
-            this.MontarRotulo(this.label4, "label4", "Novo preço:", 86);
+            TelaColeta.Rotulo(this.label4, "label4", "Novo preço:", 86);
             this.txtPreco.Location = new Point(17, 101);
             this.txtPreco.Name = "txtPreco";
             this.txtPreco.Size = new Size(192, 21);
             this.txtPreco.TabIndex = 3;
             this.txtPreco.KeyDown += new KeyEventHandler(this.txtPreco_KeyDown);
-            this.MontarBotao(this.btnEnviar, "btnEnviar", "Enviar preços", Color.FromArgb(167, 28, 33), 130, this.btnEnviar_Click);
+            TelaColeta.Botao(this.btnEnviar, "btnEnviar", "Enviar preços", Color.FromArgb(167, 28, 33), 130, this.btnEnviar_Click);
             this.AutoScaleDimensions = new SizeF(96F, 96F);
             this.AutoScaleMode = AutoScaleMode.Dpi;
             this.ClientSize = new Size(240, 380);
@@ -139,27 +139,6 @@ namespace EldaRa.Forms
             this.pnlGrupo.ResumeLayout(false);
             this.pnlColeta.ResumeLayout(false);
             this.ResumeLayout(false);
-        }
-
-        private void MontarRotulo(Label rotulo, string nome, string texto, int y)
-        {
-            rotulo.Font = new Font("Tahoma", 7F, FontStyle.Bold);
-            rotulo.Location = new Point(17, y);
-            rotulo.Name = nome;
-            rotulo.Size = new Size(192, 12);
-            rotulo.Text = texto;
-        }
-
-        private void MontarBotao(Button botao, string nome, string texto, Color cor, int y, EventHandler clique)
-        {
-            botao.BackColor = cor;
-            botao.ForeColor = Color.White;
-            botao.Location = new Point(17, y);
-            botao.Name = nome;
-            botao.Size = new Size(192, 26);
-            botao.TabStop = false;
-            botao.Text = texto;
-            botao.Click += clique;
         }
 
         public frmPrecoConcorrente()
@@ -247,17 +226,11 @@ namespace EldaRa.Forms
         {
             if (e.KeyCode != Keys.Enter || this.cbItem.SelectedValue == null) return;
             double preco;
-            if (!double.TryParse(this.txtPreco.Text, NumberStyles.Float, new CultureInfo("en-US"), out preco))
-            {
-                MessageBox.Show("Preço inválido.", " ERRO !", MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
-                this.txtPreco.SelectAll();
-                return;
-            }
+            if (!TelaColeta.LerNumero(this.txtPreco, "Preço inválido.", out preco)) return;
             using (Manipulador mpr = new Manipulador(SQLite.banco))
             {
                 mpr.Sql.Add("UPDATE PRECO_CONCORRENTE_ITM SET PRECO_VENDA = @preco WHERE ID = @id");
-                // AddNumeric declares Int32, which would drop the cents.
-                mpr.Sql.AddParam("@preco", DbType.Double, preco);
+                mpr.Sql.AddNumeric("@preco", preco);
                 mpr.Sql.AddNumeric("@id", this.cbItem.SelectedValue);
                 mpr.Executar();
             }
