@@ -228,11 +228,9 @@ namespace EldaRa.Forms
                     }
 
                     SQLite.GravarDadosLogin();
-                    using (frmMenu menu = new frmMenu())
-                    {
-                        menu.ShowDialog();
-                    }
-                    this.Close();
+                    frmMenu menu = new frmMenu();
+                    menu.FormClosed += delegate { this.Close(); };
+                    menu.Show();
                 }));
             }
         }
