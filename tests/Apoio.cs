@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
@@ -46,6 +47,19 @@ namespace EldaRa.Tests
             Models.Conectividade.login = new Models.Login { codigo = "1", codLoja = 1, usuario = "admin", senha = "1234", lembrar = "0" };
             Xunit.Assert.True(Classes.Servicos.RealizarLoginREST());
             Classes.SQLite.GerarDatabase();
+        }
+
+        /// <summary>
+        /// Runs the action with the relay pointed at a closed port, as when the server can't be
+        /// reached, and puts it back.
+        /// </summary>
+        public static void SemServidor(Action acao)
+        {
+            var campos = new[] { "BASE_URL_GET", "BASE_URL_POST" }.Select(n => typeof(Classes.Servicos).GetField(n, BindingFlags.NonPublic | BindingFlags.Static)).ToArray();
+            var antes = campos.Select(c => c.GetValue(null)).ToArray();
+            foreach (var c in campos) c.SetValue(null, "http://127.0.0.1:9/?url=");
+            try { acao(); }
+            finally { for (int i = 0; i < campos.Length; i++) campos[i].SetValue(null, antes[i]); }
         }
 
         /// <summary>What the back-office stand-in recorded, as its JSON text.</summary>

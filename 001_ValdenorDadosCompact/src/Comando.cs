@@ -56,7 +56,7 @@ namespace Valdenor.Dados.Compact
         }
         public void AddBoolean(string parametro, bool expressao, int valorVerdadeiro, int valorFalso)
         {
-            AddValorParam(parametro, SqlDbType.Decimal, (expressao ? valorVerdadeiro : valorFalso)); 
+            AddValorParam(parametro, SqlDbType.Decimal, (expressao ? valorVerdadeiro : valorFalso), true, ParameterDirection.Input); 
         }
         public void AddBoolean(string parametro, bool expressao, char valorVerdadeiro, char valorFalso)
         { 
@@ -88,8 +88,12 @@ namespace Valdenor.Dados.Compact
             param.Direction = direcao;
 
             bool regraValores = false;
+            if (valor == null)
+            {
+                valor = DBNull.Value;
+            }
 
-            if( string.IsNullOrEmpty(valor.ToString()) || valor.ToString() == "0" )
+            if( string.IsNullOrEmpty(valor.ToString()) )
             {
                 if (!aceitarZeroOuVazio)
                 {

@@ -328,40 +328,52 @@ namespace Valdenor.Dados.Compact
             intLinhasLidas = 0;
             intLinhasAfetadas = 0; 
 
-            this.Conectar(); 
-            using (SqlCommand sqlCmd = comando.SqlCommand)
+            try
             {
-                if( tranSql != null )
+                this.Conectar(); 
+                using (SqlCommand sqlCmd = comando.SqlCommand)
                 {
-                    sqlCmd.Transaction = tranSql; 
-                }
-                sqlCmd.Connection = conSql; 
-                using( SqlDataAdapter adapter = new SqlDataAdapter(sqlCmd))
-                {
-                    adapter.Fill(dados);
+                    if( tranSql != null )
+                    {
+                        sqlCmd.Transaction = tranSql; 
+                    }
+                    sqlCmd.Connection = conSql; 
+                    using( SqlDataAdapter adapter = new SqlDataAdapter(sqlCmd))
+                    {
+                        adapter.Fill(dados);
+                    }
                 }
             }
-            this.Desconectar();
+            finally
+            {
+                this.Desconectar();
+            }
 
             return dados;
         }
         public void DataTable(DataTable objeto)
         { 
-            this.Conectar(); 
-            using(SqlCommand sqlCmd = ssSql.SqlCommand)
+            try
             {
-                if( tranSql != null )
+                this.Conectar(); 
+                using(SqlCommand sqlCmd = ssSql.SqlCommand)
                 {
-                    sqlCmd.Transaction = tranSql; 
+                    if( tranSql != null )
+                    {
+                        sqlCmd.Transaction = tranSql; 
+                    }
+                    sqlCmd.Connection = conSql; 
+                    using (SqlDataAdapter adapter = new SqlDataAdapter(sqlCmd))
+                    {
+                        adapter.Fill(objeto);
+                    }
                 }
-                sqlCmd.Connection = conSql; 
-                using (SqlDataAdapter adapter = new SqlDataAdapter(sqlCmd))
-                {
-                    adapter.Fill(objeto);
-                }
+                ssSql.Limpar();
             }
-            ssSql.Limpar();
-            this.Desconectar();
+            finally
+            {
+                this.Desconectar();
+            }
         }
 
         public void Popular(DataTable dados)
@@ -374,21 +386,27 @@ namespace Valdenor.Dados.Compact
         }
         public void Popular( DataTable dados, Comando comando )
         {
-            this.Conectar(); 
-            using(SqlCommand sqlCmd = comando.SqlCommand)
+            try
             {
-                if (tranSql != null)
+                this.Conectar(); 
+                using(SqlCommand sqlCmd = comando.SqlCommand)
                 {
-                    sqlCmd.Transaction = tranSql;
-                }
-                sqlCmd.Connection = conSql;
-                using (SqlDataAdapter adapter = new SqlDataAdapter(sqlCmd))
-                { 
-                    adapter.Fill(dados); 
-                }
-            } 
-            ssSql.Limpar();
-            this.Desconectar();
+                    if (tranSql != null)
+                    {
+                        sqlCmd.Transaction = tranSql;
+                    }
+                    sqlCmd.Connection = conSql;
+                    using (SqlDataAdapter adapter = new SqlDataAdapter(sqlCmd))
+                    { 
+                        adapter.Fill(dados); 
+                    }
+                } 
+                ssSql.Limpar();
+            }
+            finally
+            {
+                this.Desconectar();
+            }
         }
  
         public void Consultar()
@@ -662,7 +680,7 @@ namespace Valdenor.Dados.Compact
             {
                 return padrao;
             }
-            return (char[])sqlReader[indice];
+            return sqlReader.GetString(indice).ToCharArray();
         }
         public byte[] LerBytes(string coluna)
         { 

@@ -37,7 +37,7 @@ namespace Valdenor.Dados.Compact
             // Read the application settings.
             foreach (XmlNode node in confAppSettings)
             {
-                foreach (XmlNode add in node.ChildNodes)
+                foreach (XmlNode add in node.SelectNodes("add"))
                 {
                     Settings.Add(add.Attributes["key"].Value,
                                        add.Attributes["value"].Value);

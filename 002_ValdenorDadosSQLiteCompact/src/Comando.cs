@@ -104,7 +104,7 @@ namespace Valdenor.Dados.SQLite.Compact
 		/// </summary>
 		public void AddBoolean(String parametro, Boolean expressao, Int32 valorVerdadeiro, Int32 valorFalso)
 		{
-			this.AddValorParam(parametro, DbType.Int32, expressao ? valorVerdadeiro : valorFalso);
+			this.AddValorParam(parametro, DbType.Int32, expressao ? valorVerdadeiro : valorFalso, true);
 		}
 		/// <summary>
 		/// Paramêtro do tipo booleano
@@ -159,11 +159,11 @@ namespace Valdenor.Dados.SQLite.Compact
             objParam.DbType = tipo;
 			Boolean resultado = false;
 
-			// A null valor throws here, since ToString is called before any check. Unless
-			// aceitarZeroOuVazio is true, an empty string or the text "0" becomes DBNull for every
-			// type, not only Int32, so AddVarchar("x", "0") stores NULL.
-			if ((String.IsNullOrEmpty(valor.ToString()) || valor.ToString() == "0") && !aceitarZeroOuVazio) resultado = true;
-			else if (tipo == DbType.Int32 && valor.ToString() == "0" && !aceitarZeroOuVazio) resultado = true;
+			// A null valor is bound as DBNull. Unless aceitarZeroOuVazio is true, an empty string
+			// becomes DBNull for every type, and 0 for the numeric types.
+			if (valor == null) valor = DBNull.Value;
+			if (String.IsNullOrEmpty(valor.ToString()) && !aceitarZeroOuVazio) resultado = true;
+			else if ((tipo == DbType.Int32 || tipo == DbType.Decimal) && valor.ToString() == "0" && !aceitarZeroOuVazio) resultado = true;
 			else if (tipo == DbType.DateTime && !Validar.Tipos.DateTime(valor)) resultado = true;
 
 			// For a Byte[] value, ToString gives the type name, so binary content is never nulled

@@ -352,29 +352,29 @@ namespace Valdenor.Dados.SQLite.Compact
 		/// </summary>
 		public DataTable DataTable(Comando comando)
         {
-			// Unlike the other queries, a failure here skips Desconectar, leaving the connection
-			// open outside a transaction.
 			DataTable novoDataTable = new DataTable("GWDataTable");
             //Limpar o número de linhas
             this.intLinhasLidas = 0;
             this.intLinhasAfetadas = 0;
 
-			//Conectar
-            this.Conectar();
+			try
+			{
+				//Conectar
+				this.Conectar();
 
-			//Montar o comando
-            using (SQLiteCommand Command = comando.SQLiteCommand)
-            {
-                if (this.tranSql != null) Command.Transaction = this.tranSql;
-                Command.Connection = this.conSql;
-                using (SQLiteDataAdapter adapter = new SQLiteDataAdapter(Command))
-                {
-                    adapter.Fill(novoDataTable);
-                }
-            }
-
+				//Montar o comando
+				using (SQLiteCommand Command = comando.SQLiteCommand)
+				{
+					if (this.tranSql != null) Command.Transaction = this.tranSql;
+					Command.Connection = this.conSql;
+					using (SQLiteDataAdapter adapter = new SQLiteDataAdapter(Command))
+					{
+						adapter.Fill(novoDataTable);
+					}
+				}
+			}
 			//Desconectar
-            this.Desconectar();
+			finally { this.Desconectar(); }
 
 			return novoDataTable;
         }
@@ -408,24 +408,26 @@ namespace Valdenor.Dados.SQLite.Compact
         }
         public void Popular(DataTable dados, Comando comando)
         {
-            //Conectar
-            this.Conectar();
+			try
+			{
+				//Conectar
+				this.Conectar();
 
-			//Montar o comando
-            using (SQLiteCommand Command = comando.SQLiteCommand)
-            {
-                if (this.tranSql != null) Command.Transaction = this.tranSql;
-                Command.Connection = this.conSql;
-                using (SQLiteDataAdapter adapter = new SQLiteDataAdapter(Command))
-                {
-                    adapter.Fill(dados);
-                }
-            }
-            // The shared Sql command is cleared even when a different Comando was filled.
-            this.Sql.Limpar();
-            
+				//Montar o comando
+				using (SQLiteCommand Command = comando.SQLiteCommand)
+				{
+					if (this.tranSql != null) Command.Transaction = this.tranSql;
+					Command.Connection = this.conSql;
+					using (SQLiteDataAdapter adapter = new SQLiteDataAdapter(Command))
+					{
+						adapter.Fill(dados);
+					}
+				}
+				// The shared Sql command is cleared even when a different Comando was filled.
+				this.Sql.Limpar();
+			}
 			//Desconectar
-            this.Desconectar();
+			finally { this.Desconectar(); }
         }
         public void Consultar()
         {
@@ -613,7 +615,7 @@ namespace Valdenor.Dados.SQLite.Compact
         public Char[] LerChars(Int32 indice, Char[] padrao)
         {
             if (this.Nulo(indice)) return padrao;
-            return (Char[])this.sqlReader[indice];
+            return this.sqlReader.GetString(indice).ToCharArray();
         }
         public Byte[] LerBytes(String coluna) { return this.LerBytes(coluna, null); }
         public Byte[] LerBytes(String coluna, Byte[] padrao)

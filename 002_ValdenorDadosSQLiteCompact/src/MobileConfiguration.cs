@@ -29,10 +29,10 @@ namespace Valdenor.Dados.SQLite.Compact
 			foreach (XmlNode o in nList) 
 			{
 				XmlNode node = o;
-				foreach(XmlNode child in node.ChildNodes)
+				foreach(XmlNode child in node.SelectNodes("add"))
 				{
-					// Every child of appSettings needs key and value attributes; a comment node or
-					// missing attribute throws in the type initializer.
+					// Each add element needs key and value attributes; comments and other nodes are
+					// skipped.
 					Settings.Add(child.Attributes["key"].Value,
 						child.Attributes["value"].Value);
 				}

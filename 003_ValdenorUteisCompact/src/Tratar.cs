@@ -321,15 +321,13 @@ namespace Valdenor.Uteis.Compact
             {
                 if ((Valor == DBNull.Value) || (Valor == null))
                 {
-                    return Padrao;
+                    return Padrao.Date;
                 }
 
                 return Convert.ToDateTime(Valor).Date;
             }
             catch (Exception e)
             {
-                // Only the failure path strips the time from Padrao; the null path returns it
-                // unchanged.
                 return Padrao.Date;
             }
         }
@@ -508,10 +506,10 @@ namespace Valdenor.Uteis.Compact
             {
                 if (Tratar.Boolean(valor))
                 {
-                    return Numeric(verdadeiro);
+                    return Numeric(verdadeiro, false);
                 }
 
-                return Numeric(falso);
+                return Numeric(falso, false);
             }
 
             public static string Boolean(object valor, char verdadeiro, char falso)

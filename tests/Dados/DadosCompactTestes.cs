@@ -63,6 +63,8 @@ namespace EldaRa.Tests
         [Theory]
         [InlineData(SqlDbType.VarChar, "", false, null)]
         [InlineData(SqlDbType.VarChar, "", true, "")]
+        [InlineData(SqlDbType.VarChar, "0", false, "0")]
+        [InlineData(SqlDbType.VarChar, null, true, null)]
         [InlineData(SqlDbType.Decimal, 0, false, null)]
         [InlineData(SqlDbType.Decimal, 0, true, "0")]
         [InlineData(SqlDbType.DateTime, "31/02/2026", true, null)]
@@ -77,6 +79,24 @@ namespace EldaRa.Tests
                 Assert.True(mpr.ExistemRegistros());
                 Assert.Equal(lido, mpr.Nulo("V") ? null : mpr.LerString("V"));
             }
+        }
+
+        [Fact]
+        public void BooleanoFalsoZeroECharsLidos()
+        {
+            Preparar();
+            using (var mpr = new Manipulador(Conexao))
+            {
+                mpr.Sql.Add("SELECT @B AS B, 'abc' AS C");
+                mpr.Sql.AddBoolean("@B", false, 1, 0);
+                mpr.Consultar();
+                Assert.True(mpr.ExistemRegistros());
+                Assert.Equal("0", mpr.LerString("B"));
+                Assert.Equal("abc".ToCharArray(), mpr.LerChars("C"));
+            }
+            // App.config's comment inside appSettings is skipped.
+            Assert.Equal("DEV", MobileConfiguration.Settings["Redirecionador"]);
+            Assert.Equal("DEV", Valdenor.Dados.SQLite.Compact.MobileConfiguration.Settings["Redirecionador"]);
         }
 
         [Fact]

@@ -67,13 +67,23 @@ namespace EldaRa.Tests
         {
             Inserir("", 0, "não é data");
             Inserir("0", 0, DateTime.Now, true);
+            Inserir(null, 1, DateTime.Now);
             DataTable dt = mpr.DataTable("SELECT NOME, QTD, DATA FROM ITEM ORDER BY ID");
             Assert.Equal(DBNull.Value, dt.Rows[0]["NOME"]);
             Assert.Equal(DBNull.Value, dt.Rows[0]["QTD"]);
             Assert.Equal(DBNull.Value, dt.Rows[0]["DATA"]);
-            // The text "0" counts as zero for every type.
-            Assert.Equal(DBNull.Value, dt.Rows[1]["NOME"]);
+            // The text "0" is kept; zero is nulled for the numeric types only.
+            Assert.Equal("0", dt.Rows[1]["NOME"]);
             Assert.Equal(0L, Convert.ToInt64(dt.Rows[1]["QTD"]));
+            Assert.Equal(DBNull.Value, dt.Rows[2]["NOME"]);
+
+            mpr.Sql.Limpar();
+            mpr.Sql.Add("SELECT @B AS B, 'abc' AS C");
+            mpr.Sql.AddBoolean("@B", false, 1, 0);
+            mpr.Consultar();
+            Assert.True(mpr.ExistemRegistros());
+            Assert.Equal("0", mpr.LerString("B"));
+            Assert.Equal("abc".ToCharArray(), mpr.LerChars("C"));
         }
 
         [Fact]

@@ -52,6 +52,20 @@ namespace EldaRa.Tests
         }
 
         [Fact]
+        public void LoginSemServidorAvisaEFicaNoLogin()
+        {
+            frmLogin tela = AbrirLogin();
+            Preencher(tela, "1234", false);
+            Servidores.SemServidor(() =>
+            {
+                Tela.Chamar(tela, "btnEntrar_Click", null, EventArgs.Empty);
+                Tela.EsperarMensagem("Sem conexão com o servidor");
+            });
+            Tela.Esperar(() => tela.Visible);
+            Tela.Na(() => tela.Close());
+        }
+
+        [Fact]
         public void EntrarAbreOMenuEGuardaOLoginLembrado()
         {
             Servidores.Garantir("stubs/backoffice/servidor.py", 44336);
@@ -73,6 +87,10 @@ namespace EldaRa.Tests
                 frmLogin nova = AbrirLogin();
                 Assert.Equal(lembrar ? "admin" : "", Tela.Na(() => Tela.Campo<TextBox>(nova, "txtUsuario").Text));
                 Assert.Equal(lembrar, Tela.Na(() => Tela.Campo<CheckBox>(nova, "chkLembrar").Checked));
+                Assert.Equal(lembrar ? "1234" : "", Tela.Na(() => Tela.Campo<TextBox>(nova, "txtSenha").Text));
+                // The password is not kept as plain text.
+                using (var banco = new Valdenor.Dados.SQLite.Compact.Manipulador(SQLite.banco))
+                    Assert.DoesNotContain("1234", Valdenor.Uteis.Compact.Tratar.String(banco.ConsultarColuna("SELECT SENHA FROM CONEXAO")));
                 Tela.Na(() => nova.Close());
             }
         }

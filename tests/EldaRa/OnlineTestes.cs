@@ -36,6 +36,7 @@ namespace EldaRa.Tests
             Tela.Esperar(() => Tela.Campo<Panel>(tela, "pnlConsulta").Visible);
             Assert.Equal(preco, Tela.Na(() => Tela.Campo<Label>(tela, "lblPreco").Text));
             Assert.Equal(promocao, Tela.Na(() => Tela.Campo<Panel>(tela, "pnlPromocao").Visible));
+            Assert.Equal(promocao ? "Produto em Promoção" : "", Tela.Na(() => { var l = Tela.Campo<Label>(tela, "lblPromocao"); return l.Visible ? l.Text : ""; }));
             Tela.Na(() => tela.Close());
         }
 
@@ -63,6 +64,23 @@ namespace EldaRa.Tests
             Tela.EsperarMensagem("Etiqueta enviada");
             Tela.Esperar(() => !Tela.Campo<Panel>(tela, "pnlDados").Visible && Tela.Campo<TextBox>(tela, "txtBarra").Enabled);
             Assert.Contains("\"codFormaVenda\":1004,\"qtdProduto\":3,\"qtdGondola\":5", Servidores.Registros());
+
+            // The next product starts with empty quantities: Enter, Enter sends no old shelf count.
+            Consultar(tela, "7891000001011");
+            Tela.Esperar(() => Tela.Campo<Panel>(tela, "pnlDados").Visible);
+            Tela.Na(() => Tela.Campo<TextBox>(tela, "txtQtdProduto").Text = "2");
+            Tela.Enter(tela, "txtQtdGondola_KeyDown");
+            Tela.EsperarMensagem("Etiqueta enviada");
+            Assert.Contains("\"codFormaVenda\":1001,\"qtdProduto\":2,\"qtdGondola\":0", Servidores.Registros());
+
+            // A barcode not found opens no quantities for the product looked up before.
+            Consultar(tela, "7891000001042");
+            Tela.Esperar(() => Tela.Campo<Panel>(tela, "pnlDados").Visible);
+            Consultar(tela, "999");
+            Tela.EsperarMensagem("Produto não encontrado");
+            Tela.Esperar(() => Tela.Campo<Button>(tela, "btnConsultar").Text == "Consultar");
+            System.Threading.Thread.Sleep(300);
+            Assert.False(Tela.Na(() => Tela.Campo<Panel>(tela, "pnlDados").Visible));
             Tela.Na(() => tela.Close());
         }
 

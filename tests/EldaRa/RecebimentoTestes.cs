@@ -94,6 +94,34 @@ namespace EldaRa.Tests
         }
 
         [Fact]
+        public void RecebimentoSemServidorAvisaEVoltaATela()
+        {
+            Servidores.Entrar();
+            Form tela = Abrir(typeof(frmRecebMerc));
+            // Catalogue load and invoice check, then the send, each with the server out of reach.
+            Servidores.SemServidor(() =>
+            {
+                Tela.Chamar(tela, "btnNovo_Click", null, EventArgs.Empty);
+                Tela.EsperarMensagem("Sem conexão com o servidor");
+                Tela.Esperar(() => Pronta(tela, "pnlCapa"));
+                Capa(tela, "123456", "11222333000181", 10, "9001");
+                Tela.EsperarMensagem("Sem conexão com o servidor");
+                Tela.Esperar(() => tela.Visible);
+            });
+            Classes.SQLite.GravarCargaProdutos(new System.Collections.Generic.List<string> { "7891000001011" });
+            Digitar(tela, "txtNumPedido", "9001");
+            Tela.Esperar(() => Pronta(tela, "pnlItem"));
+            Item(tela, "7891000001011", "2", "1");
+            Servidores.SemServidor(() =>
+            {
+                Tela.Chamar(tela, "btnEncerrar_Click", null, EventArgs.Empty);
+                Tela.EsperarMensagem("Sem conexão com o servidor");
+                Tela.Esperar(() => Tela.Campo<Button>(tela, "btnNovo").Enabled && tela.Visible);
+            });
+            Tela.Na(() => tela.Close());
+        }
+
+        [Fact]
         public void RecebimentoOfflineDeDuasNotasGravaOArquivo()
         {
             Classes.SQLite.GerarDatabase();
@@ -143,6 +171,8 @@ namespace EldaRa.Tests
             using (var m = new Manipulador(Classes.SQLite.banco))
                 Assert.Equal(12005L, m.ConsultarColuna("SELECT COUNT(*) FROM PRODUTOS"));
             Assert.True(Classes.SQLite.ExisteBarra("7890000120005"));
+            // An empty page adds nothing.
+            Classes.SQLite.GravarCargaProdutos(new System.Collections.Generic.List<string>());
         }
 
         [Theory]

@@ -47,6 +47,7 @@ namespace EldaRa.Tests
         public void SqlNumericMantemZeroQuandoPedido()
         {
             Assert.Equal("0", Tratar.Sql.Numeric(0, false));
+            Assert.Equal("0", Tratar.Sql.Boolean(false, 1, 0));
             Assert.Equal("1234.57", Tratar.Sql.Numeric(1234.567, 2));
         }
 

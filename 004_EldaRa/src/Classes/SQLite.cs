@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Reflection;
+using System.Security.Cryptography;
 using System.Text;
 using System.Windows.Forms;
 using Valdenor.Dados.SQLite.Compact;
@@ -121,7 +122,7 @@ namespace EldaRa.Classes
                         ,codigo = mpr.LerString("CODIGO")
                         ,codLoja = mpr.LerInt("CODLOJA")
                         ,usuario = mpr.LerString("USUARIO")
-                        ,senha = mpr.LerString("SENHA")
+                        ,senha = LerSenha(mpr.LerString("SENHA"))
                     };
 
                 }
@@ -156,11 +157,36 @@ namespace EldaRa.Classes
                 mpr.Sql.Add(" " + Tratar.Sql.Varchar(login.codigo));
                 mpr.Sql.Add(" ," + Tratar.Sql.Numeric(login.codLoja));
                 mpr.Sql.Add(" ," + Tratar.Sql.Varchar(login.usuario));
-                mpr.Sql.Add(" ," + Tratar.Sql.Varchar(login.senha));
+                mpr.Sql.Add(" ," + Tratar.Sql.Varchar(ProtegerSenha(login.senha)));
                 mpr.Sql.Add(" ,'1'");
                 mpr.Sql.Add(" )");
 
                 mpr.Executar();            
+            }
+        }
+
+        /// <summary>
+        /// The remembered password is stored protected for the current user (DPAPI), never as
+        /// plain text.
+        /// </summary>
+        private static string ProtegerSenha(string senha)
+        {
+            return Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(senha), null, DataProtectionScope.CurrentUser));
+        }
+
+        /// <summary>
+        /// Empty when the stored value can't be read, such as a password stored in plain text
+        /// before, so it is typed again.
+        /// </summary>
+        private static string LerSenha(string protegida)
+        {
+            try
+            {
+                return Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(protegida), null, DataProtectionScope.CurrentUser));
+            }
+            catch
+            {
+                return string.Empty;
             }
         }
 
@@ -289,6 +315,12 @@ namespace EldaRa.Classes
 
         internal static void GravarCargaProdutos(List<string> response)
         {
+            // An empty page has nothing to insert.
+            if (response.Count == 0)
+            {
+                return;
+            }
+
             using (Manipulador mpr = new Manipulador(banco))
             {
                 StringBuilder queryInsertBarras = new StringBuilder();

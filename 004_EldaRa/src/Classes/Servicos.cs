@@ -36,6 +36,21 @@ namespace EldaRa.Classes
         private static readonly string BASE_URL_POST = DEV ? BASE_URL_POST_DEV : @"https://www.servidor.example/redirecionadorWSRest/api/v1/postRedirecionar?url=";
         private const string BASE_URL_POST_DEV = @"http://localhost:44336/api/v1/postRedirecionar?url=";
 
+        /// <summary>
+        /// False, with the connection message, when no reply came (server unreachable or timed
+        /// out); such a reply has no body to read.
+        /// </summary>
+        private static bool Respondeu(IRestResponse response)
+        {
+            if (response.ResponseStatus == ResponseStatus.Completed)
+            {
+                return true;
+            }
+
+            MessageBox.Show("Sem conexão com o servidor, tente novamente!", "Problema de conexão");
+            return false;
+        }
+
         #region Login
 
         /// <summary>
@@ -58,6 +73,10 @@ namespace EldaRa.Classes
             request.AddHeader("accept", "application/json");
             request.AddParameter("application/json", new JsonSerializer().Serialize(l), ParameterType.RequestBody);
             IRestResponse response = client.Execute(request);
+            if (!Respondeu(response))
+            {
+                return false;
+            }
 
             // Deserialized before the status check so the error branch can read Message from the
             // same object.
@@ -107,6 +126,10 @@ namespace EldaRa.Classes
                 var request = new RestRequest(Method.GET);
                 request.AddHeader("authorization", token.token);
                 IRestResponse response = client.Execute(request);
+                if (!Respondeu(response))
+                {
+                    return;
+                }
 
                 List<string> bar = new JsonDeserializer().Deserialize<List<string>>(response);
 
@@ -114,9 +137,8 @@ namespace EldaRa.Classes
                 // time.
                 SQLite.GravarCargaProdutos(bar);
 
-                // When a page lacks the header, "page" keeps the previous page's value, so a
-                // missing header after a "Yes" page would repeat the loop for the next page
-                // number.
+                // A page without the header ends the load.
+                page = string.Empty;
                 if (response.Headers.Any(t => t.Name == "Paging-Headers"))
                 {
                     page = response.Headers.FirstOrDefault(t => t.Name == "Paging-Headers").Value.ToString();
@@ -146,6 +168,10 @@ namespace EldaRa.Classes
             var request = new RestRequest(Method.GET);
             request.AddHeader("Authorization", token.token);
             IRestResponse response = client.Execute(request);
+            if (!Respondeu(response))
+            {
+                return false;
+            }
 
             Consultas.produto = new JsonDeserializer().Deserialize<Produto>(response);
 
@@ -191,6 +217,10 @@ namespace EldaRa.Classes
 
             request.AddParameter("application/json", new JsonSerializer().Serialize(Consultas.coletaInventario), ParameterType.RequestBody);
             IRestResponse response = client.Execute(request);
+            if (!Respondeu(response))
+            {
+                return;
+            }
             Consultas.coletaInventario = new JsonDeserializer().Deserialize<ColetaBalancoInventario>(response);
 
             if ((int)response.StatusCode == 200)
@@ -228,6 +258,10 @@ namespace EldaRa.Classes
             request.AddHeader("Authorization", token.token);
             request.AddParameter("application/json", new JsonSerializer().Serialize(Consultas.coletaRecebimentoMercadorias), ParameterType.RequestBody);
             IRestResponse response = client.Execute(request);
+            if (!Respondeu(response))
+            {
+                return;
+            }
             Consultas.coletaRecebimentoMercadorias = new JsonDeserializer().Deserialize<ColetaRecebimentoMercadoria>(response);
 
             if ((int)response.StatusCode == 200)
@@ -259,6 +293,10 @@ namespace EldaRa.Classes
             var request = new RestRequest(Method.GET);
             request.AddHeader("authorization", token.token);
             IRestResponse response = client.Execute(request);
+            if (!Respondeu(response))
+            {
+                return;
+            }
             Consultas.recebimentoMercadoria = new JsonDeserializer().Deserialize<RecebimentoMercadoria>(response);
         }
 
@@ -285,6 +323,10 @@ namespace EldaRa.Classes
             request.AddHeader("Authorization", token.token);
             request.AddParameter("application/json", new JsonSerializer().Serialize(Consultas.coletaScrap), ParameterType.RequestBody);
             IRestResponse response = client.Execute(request);
+            if (!Respondeu(response))
+            {
+                return;
+            }
             Consultas.coletaScrap = new JsonDeserializer().Deserialize<ColetaScrap>(response);
 
             if ((int)response.StatusCode == 200)
@@ -319,6 +361,10 @@ namespace EldaRa.Classes
             var request = new RestRequest(Method.GET);
             request.AddHeader("authorization", t.token);
             IRestResponse response = client.Execute(request);
+            if (!Respondeu(response))
+            {
+                return false;
+            }
             Consultas.cotacao = new JsonDeserializer().Deserialize<Cotacao>(response);
 
             if (string.IsNullOrEmpty(Consultas.cotacao.Message))
@@ -356,6 +402,10 @@ namespace EldaRa.Classes
             request.AddParameter("application/json", new JsonSerializer().Serialize(Consultas.coletaCotacao), ParameterType.RequestBody);
 
             IRestResponse response = client.Execute(request);
+            if (!Respondeu(response))
+            {
+                return;
+            }
 
             Consultas.coletaCotacao = new JsonDeserializer().Deserialize<ColetaCotacao>(response);
 
@@ -389,6 +439,10 @@ namespace EldaRa.Classes
             var request = new RestRequest(Method.GET);
             request.AddHeader("authorization", token.token);
             IRestResponse response = client.Execute(request);
+            if (!Respondeu(response))
+            {
+                return;
+            }
 
             Consultas.centroCusto = new JsonDeserializer().Deserialize<List<CentroCusto>>(response);
         }
@@ -413,6 +467,10 @@ namespace EldaRa.Classes
             var request = new RestRequest(Method.GET);
             request.AddHeader("authorization", token.token);
             IRestResponse response = client.Execute(request);
+            if (!Respondeu(response))
+            {
+                return false;
+            }
 
             Consultas.coletaPrecoConcorrentes = new JsonDeserializer().Deserialize<ColetaPrecoConcorrentes>(response);
 
@@ -442,6 +500,10 @@ namespace EldaRa.Classes
             request.AddHeader("authorization", t.token);
             request.AddParameter("application/json", new JsonSerializer().Serialize(Consultas.coletaPrecoConcorrentes), ParameterType.RequestBody);
             IRestResponse response = client.Execute(request);
+            if (!Respondeu(response))
+            {
+                return;
+            }
             // The reply replaces the edited data, so the edits are kept only in what the server
             // returns.
             Consultas.coletaPrecoConcorrentes = new JsonDeserializer().Deserialize<ColetaPrecoConcorrentes>(response);
@@ -480,6 +542,10 @@ namespace EldaRa.Classes
             request.AddHeader("Authorization", t.token);
             request.AddParameter("application/json", new JsonSerializer().Serialize(Consultas.coletaImpressao), ParameterType.RequestBody);
             IRestResponse response = client.Execute(request);
+            if (!Respondeu(response))
+            {
+                return;
+            }
             Consultas.coletaImpressao = new JsonDeserializer().Deserialize<ColetaImpressao>(response);
 
             if ((int)response.StatusCode == 200)

@@ -276,7 +276,7 @@ namespace EldaRa.Forms
             // from the worker thread.
             if (this.pnlPromocao.InvokeRequired)
             {
-                this.pnlPromocao.Invoke(new Action(() => this.pnlPromocao.Visible = Models.Consultas.produto.Promocao));
+                this.pnlPromocao.Invoke(new Action(() => this.pnlPromocao.Visible = this.lblPromocao.Visible = Models.Consultas.produto.Promocao));
             }
             if (this.lblDescricao.InvokeRequired)
             {
@@ -312,7 +312,7 @@ namespace EldaRa.Forms
             this.lblDescricao.Text = string.Empty;
             this.lblEstoque.Text = string.Empty;
             this.lblPreco.Text = string.Empty;
-            this.lblPromocao.Text = string.Empty;
+            this.lblPromocao.Visible = false;
         }
 
         private void RemoverErros()

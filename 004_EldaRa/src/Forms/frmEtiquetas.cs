@@ -312,6 +312,7 @@ namespace EldaRa.Forms
             {
                 this.pnlDados.Visible = false;
                 this.txtQtdProduto.Text = string.Empty;
+                this.txtQtdGondola.Text = string.Empty;
                 this.txtBarra.Enabled = true;
                 this.txtBarra.SelectAll();
                 this.txtBarra.Focus();
@@ -343,15 +344,17 @@ namespace EldaRa.Forms
                             // Only the digits of the barcode are sent. On success the product is
                             // read from Consultas.produto, so MostrarConsulta has to run after
                             // this call.
-                            if (Servicos.ObterDadosProduto(Formatar.SomenteNumeros(barra)))
+                            bool encontrado = Servicos.ObterDadosProduto(Formatar.SomenteNumeros(barra));
+                            if (encontrado)
                                 MostrarConsulta();
 
                             // This re-enables every field and button. MostrarDados then disables
                             // the barcode field and Consultar again, so the two calls must stay in
-                            // this order.
+                            // this order; the quantities open only for a product found.
                             SetLoadingConsulta(false);
 
-                            MostrarDados();
+                            if (encontrado)
+                                MostrarDados();
                         };
                     }
                     new Thread(t).Start();

@@ -46,12 +46,19 @@ namespace EldaRa.Forms
                     frmAguarde frm = new frmAguarde();
                     // The worker thread runs the long catalogue load off the UI thread; every
                     // control change it needs goes through SetLoadingCarga, which marshals onto
-                    // the UI thread with Invoke. The try/catch here only covers creating and
-                    // starting the thread, not failures inside it.
+                    // the UI thread with Invoke. A failure of the load is shown and the screen
+                    // comes back with the pages already saved.
                     Thread t = new Thread(() =>
                     {
                         SetLoadingCarga(true, frm);
-                        Servicos.ObterCargaProdutos();
+                        try
+                        {
+                            Servicos.ObterCargaProdutos();
+                        }
+                        catch (Exception ex)
+                        {
+                            this.Invoke(new EventHandler(delegate { MessageBox.Show(ex.Message); }));
+                        }
                         frm.FecharThread();
                         SetLoadingCarga(false, frm);
                     });
@@ -329,7 +336,14 @@ namespace EldaRa.Forms
                 Thread t = new Thread(() =>
                 {
                     SetLoadingVerificar(true, frm);
-                    Servicos.VerificarRecebimento();
+                    try
+                    {
+                        Servicos.VerificarRecebimento();
+                    }
+                    catch (Exception ex)
+                    {
+                        this.Invoke(new EventHandler(delegate { MessageBox.Show(ex.Message); }));
+                    }
                     frm.FecharThread();
                     SetLoadingVerificar(false, frm);
                 });
@@ -418,10 +432,13 @@ namespace EldaRa.Forms
                 {
                     System.Globalization.CultureInfo invariante = new System.Globalization.CultureInfo("en-US");
                     // The item is saved only if the package count parses; a failure inside
-                    // SalvarItemLocal also reaches this catch and is reported as an invalid
-                    // package count.
+                    // SalvarItemLocal is shown as it is.
                     Convert.ToDouble(txtQtdEmb.Text, invariante);
                     SalvarItemLocal();
+                }
+                catch (Exception ex) when (!(ex is FormatException || ex is OverflowException))
+                {
+                    MessageBox.Show(ex.Message);
                 }
                 catch
                 {
@@ -475,7 +492,14 @@ namespace EldaRa.Forms
                     Thread t = new Thread(() =>
                     {
                         SetLoadingEnvio(true, frm);
-                        Servicos.EnviarRecebimentoMercadorias();
+                        try
+                        {
+                            Servicos.EnviarRecebimentoMercadorias();
+                        }
+                        catch (Exception ex)
+                        {
+                            this.Invoke(new EventHandler(delegate { MessageBox.Show(ex.Message); }));
+                        }
                         // The wait form is not closed through FecharThread here, unlike the other
                         // two flows; SetLoadingEnvio closes it with Fechar and resets the screen
                         // for a new receipt.

@@ -220,9 +220,12 @@ namespace EldaRa.Forms
                     CultureInfo myCIintl = new CultureInfo("en-US");
                     Convert.ToDouble(txtQtdEmb.Text, myCIintl);
 
-                    // Any exception from the save lands in the same catch block and is reported as
-                    // an invalid package count.
+                    // An exception from the save is shown as it is.
                     SalvarItemLocal();
+                }
+                catch (Exception ex) when (!(ex is FormatException || ex is OverflowException))
+                {
+                    MessageBox.Show(ex.Message);
                 }
                 catch
                 {
