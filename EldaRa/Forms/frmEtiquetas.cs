@@ -451,14 +451,14 @@ namespace EldaRa.Forms
         {
             // Pressing Enter in the barcode field runs the same lookup as the button. Both sender
             // and args are null, and the handler does not use them.
-            if (e.KeyCode == Keys.Enter || e.KeyValue == 13)
+            if (e.KeyCode == Keys.Enter)
                 btnConsultar_Click(null, null);
         }
 
         private void txtBarra_KeyPress(object sender, KeyPressEventArgs e)
         {
-            // Only digits and backspace (char 8) are accepted as typed keys.
-            if (!(Char.IsNumber(e.KeyChar) || e.KeyChar == 8))
+            // Only digits and backspace are accepted as typed keys.
+            if (!(Char.IsNumber(e.KeyChar) || e.KeyChar == (char)Keys.Back))
                 e.Handled = true;
         }
 
@@ -549,7 +549,7 @@ namespace EldaRa.Forms
         /// </summary>
         private void txtQtd_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyCode == Keys.Enter || e.KeyValue == 13)
+            if (e.KeyCode == Keys.Enter)
             {
                 txtQtdGondola.ScrollToCaret();
                 txtQtdGondola.Focus();
@@ -558,13 +558,13 @@ namespace EldaRa.Forms
 
         private void txtQtd_KeyPress(object sender, KeyPressEventArgs e)
         {
-            if (!(Char.IsNumber(e.KeyChar) || e.KeyChar == 8))
+            if (!(Char.IsNumber(e.KeyChar) || e.KeyChar == (char)Keys.Back))
                 e.Handled = true;
         }
 
         private void txtQtdGondola_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyCode == Keys.Enter || e.KeyValue == 13)
+            if (e.KeyCode == Keys.Enter)
             {
                 btnEnviarSamba_Click(null, null);
             }
@@ -572,7 +572,7 @@ namespace EldaRa.Forms
 
         private void txtQtdGondola_KeyPress(object sender, KeyPressEventArgs e)
         {
-            if (!(Char.IsNumber(e.KeyChar) || e.KeyChar == 8))
+            if (!(Char.IsNumber(e.KeyChar) || e.KeyChar == (char)Keys.Back))
                 e.Handled = true;
         }
         #endregion EVENTOS TELA

@@ -223,7 +223,7 @@ namespace EldaRa.Forms
         private void txtBarra_KeyPress(object sender, KeyPressEventArgs e)
         {
             // Only digits and backspace are taken.
-            if (!(Char.IsNumber(e.KeyChar) || e.KeyChar == 8)) e.Handled = true;
+            if (!(Char.IsNumber(e.KeyChar) || e.KeyChar == (char)Keys.Back)) e.Handled = true;
         }
 
         private void txtQtd_KeyDown(object sender, KeyEventArgs e)

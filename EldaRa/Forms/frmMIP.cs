@@ -486,19 +486,19 @@ namespace EldaRa.Forms {
         }
 
         private void txtData_KeyDown(object sender, KeyEventArgs e) {
-            if (e.KeyCode == Keys.Enter || e.KeyCode == Keys.Enter) {
+            if (e.KeyCode == Keys.Enter) {
                 cbCCusto.Focus();
                 cbCCusto.SelectAll();
             }
         }
         private void cbCCusto_KeyDown(object sender, KeyEventArgs e) {
-            if (e.KeyCode == Keys.Enter || e.KeyCode == Keys.Enter) {
+            if (e.KeyCode == Keys.Enter) {
                 cbMotivo.Focus();
                 cbMotivo.SelectAll();
             }
         }
         private void cbMotivo_KeyDown(object sender, KeyEventArgs e) {
-            if (e.KeyCode == Keys.Enter || e.KeyCode == Keys.Enter) {
+            if (e.KeyCode == Keys.Enter) {
                 txtBarra.Focus();
                 txtBarra.SelectAll();
             }
@@ -508,7 +508,7 @@ namespace EldaRa.Forms {
         /// Pressing Enter in the barcode field starts the query, just as the button does.
         /// </summary>
         private void txtBarra_KeyDown(object sender, KeyEventArgs e) {
-            if (e.KeyCode == Keys.Enter || e.KeyCode == Keys.Enter) {
+            if (e.KeyCode == Keys.Enter) {
                 this.btnConsultar_Click(null, null);
             }
         }
@@ -665,7 +665,7 @@ namespace EldaRa.Forms {
         }
 
         private void txtQtd_KeyDown(object sender, KeyEventArgs e) {
-            if (e.KeyCode == Keys.Enter || e.KeyCode == Keys.Enter) {
+            if (e.KeyCode == Keys.Enter) {
                 this.txtObservacao.Focus();
                 this.txtObservacao.SelectAll();
             }
@@ -676,7 +676,7 @@ namespace EldaRa.Forms {
         /// Enter in turn.
         /// </summary>
         private void txtObservacao_KeyDown(object sender, KeyEventArgs e) {
-            if (e.KeyCode == Keys.Enter || e.KeyCode == Keys.Enter) {
+            if (e.KeyCode == Keys.Enter) {
                 this.btnEnviarSamba_Click(null, null);
             }
         }

@@ -190,7 +190,7 @@ namespace EldaRa.Forms
 
         private void txtNumNota_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyCode == Keys.Enter || e.KeyValue == 13)
+            if (e.KeyCode == Keys.Enter)
             {
                 try
                 {
@@ -225,7 +225,7 @@ namespace EldaRa.Forms
 
         private void txtCNPJ_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyCode == Keys.Enter || e.KeyValue == 13)
+            if (e.KeyCode == Keys.Enter)
             {
                 // Only the length is checked: 11 characters for a CPF or 14 for a CNPJ.
                 // Punctuation counts toward the length, so a formatted CNPJ will fail this check.
@@ -253,7 +253,7 @@ namespace EldaRa.Forms
 
         private void txtData_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyCode == Keys.Enter || e.KeyValue == 13)
+            if (e.KeyCode == Keys.Enter)
             {
                 txtNumPedido.Enabled = true;
                 txtNumPedido.Focus();
@@ -263,7 +263,7 @@ namespace EldaRa.Forms
 
         private void txtNumPedido_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyCode == Keys.Enter || e.KeyValue == 13)
+            if (e.KeyCode == Keys.Enter)
             {
                 try
                 {
@@ -358,7 +358,7 @@ namespace EldaRa.Forms
 
         private void txtBarra_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyCode == Keys.Enter || e.KeyValue == 13)
+            if (e.KeyCode == Keys.Enter)
             {
                 // Barcodes must have 5 to 20 characters before the catalogue lookup runs.
                 if (txtBarra.Text.Length > 20 || txtBarra.Text.Length < 5)
@@ -402,7 +402,7 @@ namespace EldaRa.Forms
 
         private void txtQtd_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyCode == Keys.Enter || e.KeyValue == 13)
+            if (e.KeyCode == Keys.Enter)
             {
                 try
                 {
@@ -426,7 +426,7 @@ namespace EldaRa.Forms
 
         private void txtQtdEmb_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyCode == Keys.Enter || e.KeyValue == 13)
+            if (e.KeyCode == Keys.Enter)
             {
                 try
                 {
