@@ -3,7 +3,6 @@ namespace EldaRa.Forms
     using System;
     using System.ComponentModel;
     using System.Drawing;
-    using System.Globalization;
     using System.Threading;
     using System.Windows.Forms;
 
@@ -208,26 +207,22 @@ namespace EldaRa.Forms
             this.RemoverConsulta();
             if (!this.EncontrarErros())
             {
-                ThreadStart start = null;
                 // The code is read here on the UI thread so the worker never touches txtBarra.
                 string barra = this.txtBarra.Text;
                 try
                 {
-                    if (start == null)
-                    {
-                        // Runs on a worker thread, so every control change inside it goes through
-                        // Invoke, which SetLoading and MostrarConsulta handle.
-                        start = delegate {
-                            this.SetLoading(true);
-                            if (Classes.Servicos.ObterDadosProduto(Valdenor.Uteis.Compact.Formatar.SomenteNumeros(barra)))
-                            {
-                                this.MostrarConsulta();
-                            }
-                            // Runs whether ObterDadosProduto returns true or false, so the fields
-                            // are re-enabled after a failed lookup too.
-                            this.SetLoading(false);
-                        };
-                    }
+                    // Runs on a worker thread, so every control change inside it goes through
+                    // Invoke, which SetLoading and MostrarConsulta handle.
+                    ThreadStart start = delegate {
+                        this.SetLoading(true);
+                        if (Classes.Servicos.ObterDadosProduto(Valdenor.Uteis.Compact.Formatar.SomenteNumeros(barra)))
+                        {
+                            this.MostrarConsulta();
+                        }
+                        // Runs whether ObterDadosProduto returns true or false, so the fields
+                        // are re-enabled after a failed lookup too.
+                        this.SetLoading(false);
+                    };
                     new Thread(start).Start();
                 }
                 catch (Exception exception)
@@ -251,16 +246,16 @@ namespace EldaRa.Forms
 
         private bool EncontrarErros()
         {
-            bool flag = false;
+            bool erro = false;
             // The highlight is reset first so a corrected code loses the warning colour.
             this.RemoverErros();
             if (string.IsNullOrEmpty(Valdenor.Uteis.Compact.Formatar.SomenteNumeros(this.txtBarra.Text)))
             {
                 this.txtBarra.BackColor = Color.BlanchedAlmond;
-                flag = true;
+                erro = true;
                 MessageBox.Show("Tamanho do código de barras inválido");
             }
-            return flag;
+            return erro;
         }
 
         private void frmConsultaProduto_Load(object sender, EventArgs e)
@@ -271,7 +266,6 @@ namespace EldaRa.Forms
 
         private void MostrarConsulta()
         {
-            new CultureInfo("pt-BR");
             // Each update happens only when InvokeRequired is true; this method is only called
             // from the worker thread.
             if (this.pnlPromocao.InvokeRequired)
@@ -324,15 +318,13 @@ namespace EldaRa.Forms
         {
             if (displayLoader)
             {
-                EventHandler method = new EventHandler(this.IniciarCarregamento);
                 // Invoke blocks until the handler finishes, so the controls are disabled before
                 // the service call starts.
-                base.Invoke(method);
+                base.Invoke(new EventHandler(this.IniciarCarregamento));
             }
             else
             {
-                EventHandler handler2 = new EventHandler(this.FinalizarCarregamento);
-                base.Invoke(handler2);
+                base.Invoke(new EventHandler(this.FinalizarCarregamento));
             }
         }
 

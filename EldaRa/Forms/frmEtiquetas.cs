@@ -3,7 +3,6 @@ using EldaRa.Models;
 using Valdenor.Uteis.Compact;
 using System;
 using System.ComponentModel;
-using System.Globalization;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -329,34 +328,30 @@ namespace EldaRa.Forms
             LimparDados();
             if (!EncontrarErrosBarra())
             {
-                ThreadStart t = null;
                 // The barcode text is read here on the UI thread because the worker thread must
                 // not touch controls.
                 string barra = this.txtBarra.Text;
                 try
                 {
-                    if (t == null)
+                    ThreadStart t = delegate ()
                     {
-                        t = delegate ()
-                        {
-                            SetLoadingConsulta(true);
+                        SetLoadingConsulta(true);
 
-                            // Only the digits of the barcode are sent. On success the product is
-                            // read from Consultas.produto, so MostrarConsulta has to run after
-                            // this call.
-                            bool encontrado = Servicos.ObterDadosProduto(Formatar.SomenteNumeros(barra));
-                            if (encontrado)
-                                MostrarConsulta();
+                        // Only the digits of the barcode are sent. On success the product is
+                        // read from Consultas.produto, so MostrarConsulta has to run after
+                        // this call.
+                        bool encontrado = Servicos.ObterDadosProduto(Formatar.SomenteNumeros(barra));
+                        if (encontrado)
+                            MostrarConsulta();
 
-                            // This re-enables every field and button. MostrarDados then disables
-                            // the barcode field and Consultar again, so the two calls must stay in
-                            // this order; the quantities open only for a product found.
-                            SetLoadingConsulta(false);
+                        // This re-enables every field and button. MostrarDados then disables
+                        // the barcode field and Consultar again, so the two calls must stay in
+                        // this order; the quantities open only for a product found.
+                        SetLoadingConsulta(false);
 
-                            if (encontrado)
-                                MostrarDados();
-                        };
-                    }
+                        if (encontrado)
+                            MostrarDados();
+                    };
                     new Thread(t).Start();
                 }
                 catch (Exception ex)
@@ -504,37 +499,30 @@ namespace EldaRa.Forms
         /// </summary>
         private void btnEnviarSamba_Click(object sender, System.EventArgs e)
         {
-            ThreadStart t = null;
             try
             {
-                CultureInfo culture = new CultureInfo("pt-BR");
-                var codForma = Consultas.produto.CodFormaVenda;
-
                 // The request is built on the UI thread, before the worker starts, because it
                 // reads the textbox values and stores them in the shared
                 // Consultas.coletaImpressao.
                 Consultas.coletaImpressao = new ColetaImpressao(){
-                    codFormaVenda = codForma,
+                    codFormaVenda = Consultas.produto.CodFormaVenda,
                     qtdGondola = Tratar.Int(this.txtQtdGondola.Text),
                     qtdProduto =  Tratar.Int(this.txtQtdProduto.Text)
                 };
 
-                if (t == null)
+                ThreadStart t = delegate ()
                 {
-                    t = delegate ()
-                    {
-                        SetLoadingEnvio(true);
+                    SetLoadingEnvio(true);
 
-                        Servicos.EnviarEtiquetas();
+                    Servicos.EnviarEtiquetas();
 
-                        // After the send the screen is cleared back to the barcode step, so each
-                        // send handles exactly one product.
-                        SetLoadingEnvio(false);
+                    // After the send the screen is cleared back to the barcode step, so each
+                    // send handles exactly one product.
+                    SetLoadingEnvio(false);
 
-                        LimparConsulta();
-                        LimparDados();
-                    };
-                }
+                    LimparConsulta();
+                    LimparDados();
+                };
                 new Thread(t).Start();
             }
             catch (Exception ex)
