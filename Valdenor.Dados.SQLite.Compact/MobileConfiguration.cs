@@ -26,9 +26,8 @@ namespace Valdenor.Dados.SQLite.Compact
             xmlDoc.Load(caminhoConfig);
 			XmlNodeList nList = xmlDoc.GetElementsByTagName("appSettings");
 			Settings = new NameValueCollection();
-			foreach (XmlNode o in nList) 
+			foreach (XmlNode node in nList) 
 			{
-				XmlNode node = o;
 				foreach(XmlNode child in node.SelectNodes("add"))
 				{
 					// Each add element needs key and value attributes; comments and other nodes are

@@ -63,7 +63,7 @@ namespace Valdenor.Uteis.Compact
 
         public static decimal Decimal(object Valor)
         {
-            return Decimal(Valor, (decimal)0);
+            return Decimal(Valor, 0);
         }
 
         public static decimal Decimal(object Valor, decimal Padrao)
@@ -691,17 +691,17 @@ namespace Valdenor.Uteis.Compact
             }
 
             public class DadosSqlException {
-                private int strCodigo;
+                private int intCodigo;
                 private string strDescricao;
 
                 public DadosSqlException(int codigo, string descricao)
                 {
-                    this.strCodigo = codigo;
+                    this.intCodigo = codigo;
                     this.strDescricao = descricao;
                 }
 
                 public int Codigo {
-                    get { return this.strCodigo; }
+                    get { return this.intCodigo; }
                 }
 
                 public string Descricao {
