@@ -6,8 +6,7 @@ namespace EldaRa.Models
         {
             get
             {
-                bool b = true;
-                return b;
+                return true;
             }
         }
 
