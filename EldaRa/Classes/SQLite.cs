@@ -23,14 +23,14 @@ namespace EldaRa.Classes
 
         public static void GerarDatabase()
         {
-            String connectionMemory = String.Format("Data Source={0};Version=3;New=True;Compress=True;", Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "CWCECOMPEX.db"));
-            String diretorioDB = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "CWCECOMPEX.db");
+            String conexaoArquivo = String.Format("Data Source={0};Version=3;New=True;Compress=True;", Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "CWCECOMPEX.db"));
+            String arquivoDB = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "CWCECOMPEX.db");
 
-            if (!File.Exists(diretorioDB))
+            if (!File.Exists(arquivoDB))
             {
                 try
                 {
-                    using (Manipulador mpr = new Manipulador(connectionMemory))
+                    using (Manipulador mpr = new Manipulador(conexaoArquivo))
                     {
                         GerarConexao(mpr);
                         GerarRecebimentoMercadoria(mpr);
@@ -50,26 +50,26 @@ namespace EldaRa.Classes
                     using (Manipulador mpr = new Manipulador(banco))
                     {
 
-                        DataTable dtTable = mpr.DataTable("SELECT name FROM sqlite_master WHERE type = 'table' AND name = 'CONEXAO'");
-                        if (dtTable == null || dtTable.Rows.Count <= 0)
+                        DataTable dtConexao = mpr.DataTable("SELECT name FROM sqlite_master WHERE type = 'table' AND name = 'CONEXAO'");
+                        if (dtConexao == null || dtConexao.Rows.Count <= 0)
                         {
                             GerarConexao(mpr);
                         }
 
-                        DataTable dtTable1 = mpr.DataTable("SELECT name FROM sqlite_master WHERE type = 'table' AND name = 'RECEBEMERC'");
-                        if (dtTable1 == null || dtTable1.Rows.Count <= 0)
+                        DataTable dtRecebeMerc = mpr.DataTable("SELECT name FROM sqlite_master WHERE type = 'table' AND name = 'RECEBEMERC'");
+                        if (dtRecebeMerc == null || dtRecebeMerc.Rows.Count <= 0)
                         {
                             GerarRecebimentoMercadoria(mpr);
                         }
 
-                        DataTable dtTable2 = mpr.DataTable("SELECT name FROM sqlite_master WHERE type = 'table' AND name = 'PRODUTOS'");
-                        if (dtTable2 == null || dtTable2.Rows.Count <= 0)
+                        DataTable dtProdutos = mpr.DataTable("SELECT name FROM sqlite_master WHERE type = 'table' AND name = 'PRODUTOS'");
+                        if (dtProdutos == null || dtProdutos.Rows.Count <= 0)
                         {
                             GerarProdutos(mpr);
                         }
 
-                        DataTable dtTable3 = mpr.DataTable("SELECT name FROM sqlite_master WHERE type = 'table' AND name = 'PRECO_CONCORRENTE_CAPA'");
-                        if (dtTable3 == null || dtTable3.Rows.Count <= 0)
+                        DataTable dtPrecoConcorrente = mpr.DataTable("SELECT name FROM sqlite_master WHERE type = 'table' AND name = 'PRECO_CONCORRENTE_CAPA'");
+                        if (dtPrecoConcorrente == null || dtPrecoConcorrente.Rows.Count <= 0)
                         {
                             GerarPrecoConcorrentes(mpr);
 
