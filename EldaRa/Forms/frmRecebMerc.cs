@@ -8,12 +8,6 @@ namespace EldaRa.Forms
 {
     public partial class frmRecebMerc : Form
     {
-        /// <summary>
-        /// |DataDirectory| is expanded by the SQLite provider; the same file holds the catalogue
-        /// and the receipt tables.
-        /// </summary>
-        private const string conexao = "Data Source=|DataDirectory|/CWCECOMPEX.db;Version=3;New=True;Compress=True;";
-
         private bool CargaProdutos { get; set; }
         private bool EnviarDados { get; set; }
         private int codReceb { get; set; }
@@ -283,7 +277,7 @@ namespace EldaRa.Forms
         /// </summary>
         private void SalvarCapaLocal()
         {
-            using (var cdm = new Valdenor.Dados.SQLite.Compact.Manipulador(conexao))
+            using (var cdm = new Valdenor.Dados.SQLite.Compact.Manipulador(SQLite.banco))
             {
                 cdm.Consultar("SELECT CODNF FROM RECEBEMERC_CAPA WHERE NUMNF = " + Valdenor.Uteis.Compact.Tratar.Sql.Varchar(txtNumNota.Text));
                 if (!cdm.ExistemRegistros())
@@ -455,7 +449,7 @@ namespace EldaRa.Forms
         /// </summary>
         private void SalvarItemLocal()
         {
-            using (var cdm = new Valdenor.Dados.SQLite.Compact.Manipulador(conexao))
+            using (var cdm = new Valdenor.Dados.SQLite.Compact.Manipulador(SQLite.banco))
             {
                     cdm.Sql.Limpar();
                     cdm.Sql.Add("INSERT INTO RECEBEMERC_ITENS VALUES (NULL,");

@@ -415,9 +415,8 @@ namespace EldaRa.Forms
                         var numCNPJ = Tratar.String(row["CNPJ"]);
                         // DTNF is read back as text; Remove(Length - 4, 2) drops two characters
                         // counted back from the end and the slashes are then stripped, so
-                        // "15/06/2018" becomes "150618". The result fills the third field of the
-                        // header line even though it is named as a series.
-                        var serieNota = Tratar.String(((row["DTNF"]).ToString().Remove(((row["DTNF"]).ToString().Length - 4),2)).Replace("/", ""));
+                        // "15/06/2018" becomes "150618", the third field of the header line.
+                        var dataNota = Tratar.String(((row["DTNF"]).ToString().Remove(((row["DTNF"]).ToString().Length - 4),2)).Replace("/", ""));
                         var numPedido = Tratar.String(row["PEDIDO"]);
                         var dtColeta = Tratar.String(Tratar.Date(row["DTCOLETA"]).ToString("dd/MM/yyyy"));
                         var hrColeta = Tratar.String(Tratar.DateTime(row["DTCOLETA"]).ToString("HH:mm:ss"));
@@ -427,7 +426,7 @@ namespace EldaRa.Forms
                         // comma-separated fields for a header, three for an item. A comma typed
                         // into any field would shift those fields.
                         dtb.Rows.Add(
-                            numeroNota + "," + numCNPJ + "," + serieNota + "," + numPedido + "," + dtColeta + "," + hrColeta);
+                            numeroNota + "," + numCNPJ + "," + dataNota + "," + numPedido + "," + dtColeta + "," + hrColeta);
                                 
                         #endregion
 
