@@ -188,11 +188,11 @@ namespace EldaRa.Forms
             {
                 try
                 {
-                    System.Globalization.CultureInfo invariante = new System.Globalization.CultureInfo("en-US");
+                    System.Globalization.CultureInfo enUS = new System.Globalization.CultureInfo("en-US");
                     // The parse result is discarded; it only makes non-numeric text throw, which
                     // lands in the catch and clears the field. en-US fixes the decimal separator
                     // regardless of device culture.
-                    Convert.ToDouble(txtNumNota.Text, invariante);
+                    Convert.ToDouble(txtNumNota.Text, enUS);
 
                     if (txtNumNota.Text == string.Empty)
                     {
@@ -400,8 +400,8 @@ namespace EldaRa.Forms
             {
                 try
                 {
-                    System.Globalization.CultureInfo invariante = new System.Globalization.CultureInfo("en-US");
-                    Convert.ToDouble(txtQtd.Text, invariante);
+                    System.Globalization.CultureInfo enUS = new System.Globalization.CultureInfo("en-US");
+                    Convert.ToDouble(txtQtd.Text, enUS);
 
                     txtQtdEmb.Enabled = true;
                     txtQtdEmb.Text = "1";
@@ -424,10 +424,10 @@ namespace EldaRa.Forms
             {
                 try
                 {
-                    System.Globalization.CultureInfo invariante = new System.Globalization.CultureInfo("en-US");
+                    System.Globalization.CultureInfo enUS = new System.Globalization.CultureInfo("en-US");
                     // The item is saved only if the package count parses; a failure inside
                     // SalvarItemLocal is shown as it is.
-                    Convert.ToDouble(txtQtdEmb.Text, invariante);
+                    Convert.ToDouble(txtQtdEmb.Text, enUS);
                     SalvarItemLocal();
                 }
                 catch (Exception ex) when (!(ex is FormatException || ex is OverflowException))

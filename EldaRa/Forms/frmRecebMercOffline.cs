@@ -41,11 +41,11 @@ namespace EldaRa.Forms
             {
                 try
                 {
-                    CultureInfo myCIintl = new CultureInfo("en-US");
+                    CultureInfo enUS = new CultureInfo("en-US");
                     // Only the parse matters; the number is discarded. A failed parse, including
                     // one on empty text, goes to the catch block, so the empty check below is
                     // reached only for text that already parsed.
-                    Convert.ToDouble(txtNumNota.Text, myCIintl);
+                    Convert.ToDouble(txtNumNota.Text, enUS);
 
                     if (txtNumNota.Text == string.Empty)
                     {
@@ -191,10 +191,10 @@ namespace EldaRa.Forms
             {
                 try
                 {
-                    CultureInfo myCIintl = new CultureInfo("en-US");
+                    CultureInfo enUS = new CultureInfo("en-US");
                     // Quantities are parsed with the en-US culture, so "." is the decimal
                     // separator. Values are then stored as typed, not as the parsed number.
-                    Convert.ToDouble(txtQtd.Text, myCIintl);
+                    Convert.ToDouble(txtQtd.Text, enUS);
 
                     txtQtdEmb.Enabled = true;
                     txtQtdEmb.Text = "1";
@@ -217,8 +217,8 @@ namespace EldaRa.Forms
             {
                 try
                 {
-                    CultureInfo myCIintl = new CultureInfo("en-US");
-                    Convert.ToDouble(txtQtdEmb.Text, myCIintl);
+                    CultureInfo enUS = new CultureInfo("en-US");
+                    Convert.ToDouble(txtQtdEmb.Text, enUS);
 
                     // An exception from the save is shown as it is.
                     SalvarItemLocal();
@@ -394,7 +394,6 @@ namespace EldaRa.Forms
 
         private void SalvarTXT()
         {
-            var NumNF = string.Empty;
             var dtb = new DataTable();
             dtb.Columns.Add("linha");
 
@@ -407,8 +406,6 @@ namespace EldaRa.Forms
                 {
                     foreach (DataRow row in dtbReceb.Rows)
                     {
-                        NumNF = NumNF + Tratar.String(row["NUMNF"]) + "-";
-
                         #region Capa
 
                         var numeroNota = Tratar.String(row["NUMNF"]);
@@ -448,11 +445,6 @@ namespace EldaRa.Forms
                         #endregion
 
                     }
-
-                    // Each invoice number was appended with a trailing "-", so the last one is
-                    // trimmed here: notes "123" and "456" give "123-456". This only runs when at
-                    // least one header row exists, so the string is never empty at this point.
-                    NumNF = NumNF.Remove(NumNF.Length - 1, 1);
 
                     // Location is the assembly's own path, so the Coletas folder sits beside
                     // the executable rather than in a user or temp folder.
