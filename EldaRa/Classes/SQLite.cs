@@ -23,8 +23,8 @@ namespace EldaRa.Classes
 
         public static void GerarDatabase()
         {
-            String conexaoArquivo = String.Format("Data Source={0};Version=3;New=True;Compress=True;", Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "CWCECOMPEX.db"));
             String arquivoDB = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "CWCECOMPEX.db");
+            String conexaoArquivo = String.Format("Data Source={0};Version=3;New=True;Compress=True;", arquivoDB);
 
             if (!File.Exists(arquivoDB))
             {
